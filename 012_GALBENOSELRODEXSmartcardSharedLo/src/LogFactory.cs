@@ -1,0 +1,39 @@
+using log4net;
+using log4net.Config;
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace GALBENO.SELRODEX.Smartcard.SharedLogger
+{
+    public static class LogFactory
+    {
+        public static string ConfigFileName = @"\GALBENO.SELRODEX.Smartcard.IDCardManager.log4net";
+
+        public static void SetConfigFileName(string fileName)
+        {
+            LoadConfig(fileName);
+        }
+
+        public static ILog GetLogger(Type type)
+        {
+            // Configuration is loaded only while no logger exists yet, so later calls skip
+            // reloading.
+            if (LogManager.GetCurrentLoggers().Length == 0)
+            {
+                LoadConfig(ConfigFileName);
+            }
+            return LogManager.GetLogger(type);
+        }
+
+        public static void LoadConfig(string configFileName)
+        {
+            var assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            // The file name is appended directly to the folder path, so it must begin with a
+            // backslash, as the default does.
+            var fileName = assemblyFolder + configFileName;
+            FileInfo fileInfo = new FileInfo(fileName);
+            XmlConfigurator.ConfigureAndWatch(fileInfo);
+        }
+    }
+}
