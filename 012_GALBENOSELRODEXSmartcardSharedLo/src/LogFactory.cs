@@ -29,9 +29,9 @@ namespace GALBENO.SELRODEX.Smartcard.SharedLogger
         public static void LoadConfig(string configFileName)
         {
             var assemblyFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            // The file name is appended directly to the folder path, so it must begin with a
-            // backslash, as the default does.
-            var fileName = assemblyFolder + configFileName;
+            // A leading backslash on the file name, as the default has, is dropped before the
+            // join, so the path resolves on every platform.
+            var fileName = Path.Combine(assemblyFolder, configFileName.TrimStart('\\'));
             FileInfo fileInfo = new FileInfo(fileName);
             XmlConfigurator.ConfigureAndWatch(fileInfo);
         }

@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# Builds the install folder and runs all tests under Mono, starting pcscd when it is not running.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+bash scripts/pcscd.sh
+dotnet build Smartcard.sln
+dotnet test Smartcard.sln --no-build
