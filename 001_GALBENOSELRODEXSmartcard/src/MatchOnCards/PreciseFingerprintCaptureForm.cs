@@ -193,7 +193,7 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
             // An existing connection is reused, so this does not reconnect to a different
             // readerName.
             if (reader.IsConnected== false) {
-                if (reader.Connect(readerName, SCardAccessMode.SCARD_SHARE_EXCLUSIVE, SCardProtocolIdentifiers.SCARD_PROTOCOL_T0 | SCardProtocolIdentifiers.SCARD_PROTOCOL_T1) == false) {
+                if (reader.Connect(readerName, SCardAccessMode.Exclusive, SCardProtocolIdentifiers.T0 | SCardProtocolIdentifiers.T1) == false) {
                     log.WarnFormat("Unable to connect to reader in exclusive mode, readerName ={0}", readerName);
                     return false;
                 }

@@ -30,9 +30,9 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         #region Local Variables
 
-        private const string ExtensionFolder = @"\Extensions";
+        private const string ExtensionFolder = "Extensions";
         private const string ExtensionType = @"GALBENO.SELRODEX.Smartcard.*.dll";
-        private const string ConfigFileName = @"\GALBENO.SELRODEX.Smartcard.IDCardManager.log4net";
+        private const string ConfigFileName = "GALBENO.SELRODEX.Smartcard.IDCardManager.log4net";
         private static bool isCardInserted = false;
         private static bool isCardRemoved = false;
         private ArrayList avaliableReaders;
@@ -51,7 +51,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         public CardManager() {
             log.InfoFormat("Starting Card Manager, Version {0},Location={1}", Assembly.GetExecutingAssembly().GetName().Version, Assembly.GetExecutingAssembly().Location);
-            string extensionFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + ExtensionFolder;
+            string extensionFolder = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), ExtensionFolder);
             log.InfoFormat("Extension Folder={0},type={1}",extensionFolder,ExtensionType);
             supportedExtensionsList = Extension.FolderExtensionLoader.GetPlugins<IExtension>(extensionFolder, ExtensionType, true);
             log.InfoFormat("Extension Found={0}",supportedExtensionsList.Count);
@@ -70,7 +70,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         private static void LoadConfig()
         {
-            string configFileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + ConfigFileName;
+            string configFileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), ConfigFileName);
 
             FileInfo fi = new FileInfo(configFileName);
 
@@ -175,7 +175,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 KOBSCReaderIO.OnCardInserted += KOBSCReaderIO_OnCardInserted;
                 KOBSCReaderIO.OnCardRemoved += KOBSCReaderIO_OnCardRemoved;
                 }
-                KOBSCReaderIO.EstablishContext(SCardContextScope.SCARD_SCOPE_SYSTEM);
+                KOBSCReaderIO.EstablishContext(SCardContextScope.System);
                 if (string.IsNullOrEmpty(SelectedReaderName)) {
                     isSmartCardLibararyInitalized = SelectSmartCardReader();
                 }
@@ -241,7 +241,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         public void ShutDownSCManager()
         {
             try {
-                KOBSCReaderIO.Disconnect(SCardDisposition.SCARD_EJECT_CARD);
+                KOBSCReaderIO.Disconnect(SCardDisposition.Eject);
             } catch (Exception e) {
                 log.Error(e);
                 throw e;
@@ -381,7 +381,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 if (avaliableReaders != null) {
                     return avaliableReaders;
                 }
-                KOBSCReaderIO.EstablishContext(SCardContextScope.SCARD_SCOPE_SYSTEM);
+                KOBSCReaderIO.EstablishContext(SCardContextScope.System);
                 avaliableReaders = new ArrayList();
                 KOBSCReaderIO.ListReaders(avaliableReaders);
                 return avaliableReaders;
