@@ -6,8 +6,6 @@ using GALBENO.SELRODEX.Smartcard.Drarenex;
 using System.Reflection;
 using log4net;
 using GALBENO.SELRODEX.Smartcard.SharedLogger;
-using GALBENO.SELRODEX.Smartcard.Data.ExtensionData.Drarenex;
-using GALBENO.SELRODEX.Smartcard.Lookup.Drarenex.Card_Implementations;
 using System.Windows.Forms;
 namespace GALBENO.SELRODEX.Smartcard
 {

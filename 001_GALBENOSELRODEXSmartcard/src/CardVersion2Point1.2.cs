@@ -272,6 +272,10 @@ namespace GALBENO.SELRODEX.Smartcard
         /// <summary>
         /// Fetch immigration Info
         /// </summary>
+        private void fetchTrafficInfo()
+        {
+        }
+
         private void fetchImmigrationInfo()
         {
             GDNPR1 imm1 = new GDNPR1();

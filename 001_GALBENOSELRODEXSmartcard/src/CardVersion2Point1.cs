@@ -253,6 +253,10 @@ namespace GALBENO.SELRODEX.Smartcard
             }
         }
 
+        private void fetchTrafficInfo()
+        {
+        }
+
         private void fetchImmigrationInfo()
         {
             GDNPR1 gdnpr1 = new GDNPR1();

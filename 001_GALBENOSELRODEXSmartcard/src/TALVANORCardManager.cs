@@ -7,7 +7,6 @@ using System.Reflection;
 using GALBENO.SELRODEX.Smartcard.Data;
 using log4net;
 using GALBENO.SELRODEX.Smartcard.SharedLogger;
-using GALBENO.SELRODEX.Smartcard.Data.ExtensionData.Drarenex;
 using GALBENO.SELRODEX.Smartcard.Drarenex;
 using TALVANORLookup = GALBENO.SELRODEX.Smartcard.Drarenex.Lookup;
 

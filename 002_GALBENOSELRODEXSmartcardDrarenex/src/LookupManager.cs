@@ -128,7 +128,7 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
             return null;
         }
         //ICAO 3 codes for country
-        public static string[] CountryNameAndIACOCode(string countryId)
+        public static object[] CountryNameAndIACOCode(string countryId)
         {
             if (courntriesXmlDoc == null)
             {
@@ -142,15 +142,36 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
 
                 if (node != null)
                 {
-                    // Returns [English, Arabic, ICAO code], or null when the country is not found.
-                    string[] returnValue = new string[] { node.Attributes.GetNamedItem("EnglishCountryName") != null ? node.Attributes.GetNamedItem("EnglishCountryName").Value.Trim() : "",
+                    // Returns [English, Arabic, ICAO code, alpha-2, alpha-3, flag PNG bytes], or
+                    // null when the country is not found.
+                    string alpha2 = node.Attributes.GetNamedItem("Alpha2Code") != null ? node.Attributes.GetNamedItem("Alpha2Code").Value.Trim() : "";
+                    object[] returnValue = new object[] { node.Attributes.GetNamedItem("EnglishCountryName") != null ? node.Attributes.GetNamedItem("EnglishCountryName").Value.Trim() : "",
                     node.Attributes.GetNamedItem("ArabicCountryName") != null ? node.Attributes.GetNamedItem("ArabicCountryName").Value.Trim() : "" ,
-                    node.Attributes.GetNamedItem("IACOCode") != null ? node.Attributes.GetNamedItem("IACOCode").Value.TrimEnd() : ""};
+                    node.Attributes.GetNamedItem("IACOCode") != null ? node.Attributes.GetNamedItem("IACOCode").Value.TrimEnd() : "",
+                    alpha2, node.Attributes.GetNamedItem("Alpha3Code") != null ? node.Attributes.GetNamedItem("Alpha3Code").Value.Trim() : "",
+                    flagBytes(alpha2)};
                     return returnValue;
                 }
             }
             return null;
         }
+        /// <summary>
+        /// The mini flag of a country as PNG bytes; empty when there is none.
+        /// </summary>
+        private static byte[] flagBytes(string alpha2)
+        {
+            var flag = Country_flags_mini.ResourceManager.GetObject("Alpha2_" + alpha2.ToLowerInvariant()) as System.Drawing.Bitmap;
+            if (flag == null)
+            {
+                return new byte[0];
+            }
+            using (var png = new MemoryStream())
+            {
+                flag.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                return png.ToArray();
+            }
+        }
+
         /// <summary>
         /// Unlike the other lookups this never returns null: the array always has three slots, and
         /// slots 0 and 1 stay null when the table or element is not found. Slot 2 is never filled
