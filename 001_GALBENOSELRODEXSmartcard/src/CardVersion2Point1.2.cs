@@ -1,7 +1,7 @@
 using GALBENO.SELRODEX.Smartcard.Drarenex;
 using GALBENO.SELRODEX.Smartcard.Drarenex.Lookup;
 using GALBENO.SELRODEX.Smartcard.Data;
-using GALBENO.SELRODEX.Smartcard.DataModel.CardV2Point1;
+using GALBENO.SELRODEX.Smartcard.DataModel.CardV2;
 using GALBENO.SELRODEX.Smartcard.Extension;
 using GALBENO.SELRODEX.Smartcard.PCSC;
 using GALBENO.SELRODEX.Smartcard.SharedLogger;
