@@ -178,6 +178,14 @@ class Card:
         chunk = content[offset:offset + length]
         return chunk + (OK if len(chunk) == length else b"\x62\x82")
 
+    def ins_80_B4(self, p1, p2, data, le):
+        """The TALVANOR V1 read: offset in P1-P2, length in the data byte, the bytes then
+        fetched with GET RESPONSE."""
+        if self.ef is None or not data:
+            return b"\x69\x86"
+        offset = (p1 << 8) | p2
+        return self.hold(self.ef.data[offset:offset + data[0]])
+
     def ins_C0(self, p1, p2, data, le):
         if not self.pending:
             return b"\x69\x85"

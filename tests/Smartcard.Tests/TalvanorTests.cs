@@ -71,6 +71,28 @@ namespace Smartcard.Tests
         }
 
         [Fact]
+        public void ReadsV1CardWithItsProprietaryRead()
+        {
+            using (new VirtualCard("talvanor-v1.json"))
+            {
+                CardManager manager = Manager(true);
+                Assert.True(manager.ReadCard());
+                SmartcardData data = manager.SmartcardData;
+                Assert.Equal("TALVANOR", data.CardCountry);
+                Assert.Equal("4D201912050708", data.CardSerialNumber);
+                Assert.Equal("650712345", data.IdNumber);
+                Assert.Equal("SALMAN ALI AHMED HASSAN", data.EnglishFullName);
+                Assert.Equal("سلمان علي أحمد حسن", data.ArabicFullName);
+                Assert.Equal("12/07/1985", data.BirthDate);
+                Assert.Equal("15/01/2030", data.CardexpiryDate);
+                Assert.Equal("356", data.NationalityCode);
+                Assert.Equal("305", data.getDataItemByKey("BlockNo"));
+                Assert.Equal(0xFF, data.Photo[0]);
+                Assert.Equal(0x89, data.Signature[0]);
+            }
+        }
+
+        [Fact]
         public void FlagsClearLeaveOptionalPartsUnread()
         {
             using (new VirtualCard("talvanor-v2.1.json"))
