@@ -70,6 +70,22 @@ namespace Smartcard.Tests
             }
         }
 
+        [Theory]
+        [InlineData("talvanor-v4.json")]
+        [InlineData("talvanor-v5.json")]
+        public void ReadsV4AndV5Cards(string cardFile)
+        {
+            using (new VirtualCard(cardFile))
+            {
+                CardManager manager = Manager(true);
+                Assert.True(manager.ReadCard());
+                AssertHolder(manager.SmartcardData);
+                Assert.Equal("356", manager.SmartcardData.NationalityCode);
+                Assert.Equal("GULF TRADING CO", manager.SmartcardData.EmploymentNameEnglish);
+                Assert.Equal(0xFF, manager.SmartcardData.Photo[0]);
+            }
+        }
+
         [Fact]
         public void ReadsV1CardWithItsProprietaryRead()
         {
