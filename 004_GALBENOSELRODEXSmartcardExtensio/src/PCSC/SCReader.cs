@@ -168,8 +168,8 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
         }
 
         /// <summary>
-        /// READ BINARY of the selected file in chunks of at most 255 bytes; stops early where the
-        /// card answers an error, and returns the data bytes read.
+        /// READ BINARY of the selected file in chunks of at most 255 bytes; stops early at the
+        /// file's end or where the card answers an error, and returns the data bytes read.
         /// </summary>
         public byte[] readBinaryData(int offset, int length)
         {
@@ -180,7 +180,8 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
                 int chunk = Math.Min(255, length - data.Count);
                 byte[] response;
                 byte[] command = { 0x00, 0xB0, (byte)(position >> 8), (byte)position, (byte)chunk };
-                if (Transmit(command, out response) != 0 || response.Length < 2 || response[response.Length - 2] != 0x90)
+                // 62 82: end of file reached before the bytes asked for; the data read still counts.
+                if (Transmit(command, out response) != 0 || response.Length < 2 || (response[response.Length - 2] != 0x90 && response[response.Length - 2] != 0x62))
                 {
                     break;
                 }
