@@ -15,7 +15,7 @@ The card file (JSON) describes the card's contents; every answer is worked out f
   "files":       the tree under the MF (3F00): [{"id": "0101", "fcp": hex, "answer": "9000",
                  "size": n, "content": [[offset, value], ...], "files": [...]}].
                  A value is text (UTF-8), {"hex": ...}, {"file": path beside the card file},
-                 {"latin1": text} or {"utf16": text}; "size" pads the file with zero bytes.
+                 or {"utf16": text}; "size" pads the file with zero bytes.
                  "data": hex is short for "content": [[0, {"hex": data}]].
   "dataObjects": {"tag hex": value} answered by GET DATA (00 CA, tag in P1-P2).
   "commands":    [{"prefix": hex, "data": value, "getResponse": bool}] the card's own commands
@@ -41,8 +41,6 @@ def value_bytes(value, base):
     if "file" in value:
         with open(os.path.join(base, value["file"]), "rb") as f:
             return f.read()
-    if "latin1" in value:
-        return value["latin1"].encode("latin-1")
     if "utf16" in value:
         return value["utf16"].encode("utf-16-le")
     raise ValueError("unknown value %r" % (value,))

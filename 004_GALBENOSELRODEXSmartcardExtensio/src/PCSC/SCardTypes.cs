@@ -48,14 +48,8 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
     public enum SCardError : uint
     {
         Success = 0,
-        Cancelled = 0x80100002,
-        InvalidHandle = 0x80100003,
         Timeout = 0x8010000A,
-        NoSmartcard = 0x8010000C,
-        NotTransacted = 0x80100016,
-        ReaderUnavailable = 0x80100017,
-        NoReadersAvailable = 0x8010002E,
-        RemovedCard = 0x80100069
+        NoReadersAvailable = 0x8010002E
     }
 
     public enum SCardReaderCapability
