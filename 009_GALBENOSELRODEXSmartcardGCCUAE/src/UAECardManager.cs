@@ -3,8 +3,6 @@ using GALBENO.SELRODEX.Smartcard.Extension;
 using GALBENO.SELRODEX.Smartcard.Data;
 using EmiratesId.AE.ReadersMgt;
 using EmiratesId.AE.Utils;
-using EmiratesId.Common;
-using EmiratesId.Common.Interfaces;
 using EmiratesId.AE.Exceptions;
 using EmiratesId.AE.PublicData;
 
