@@ -1,4 +1,5 @@
 using System;
+using SCLib = GALBENO.SELRODEX.Smartcard.PCSC;
 
 namespace KW.MIVAVEL.KuwaitIDCard
 {
@@ -185,7 +186,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
                     
                     // reader is null when InitCard failed before creating it. The resulting
                     // exception is swallowed here.
-                    reader.Disconnect(SCLib.SCardDisposition.LeaveCard); 
+                    reader.Disconnect(SCLib.SCardDisposition.Leave); 
                 }
                 catch (Exception)
                 {
@@ -201,7 +202,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
         /// </summary>
         private bool InitCard()
         {
-            var resMgr = new SCLib.SCResMgr();
+            var resMgr = new SCLib.SCReader();
             var readers = new System.Collections.ArrayList();
 
             resMgr.EstablishContext(SCLib.SCardContextScope.System);
@@ -220,7 +221,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
             if (readerName == null)
                 return InitCard();
 
-            var resMgr = new SCLib.SCResMgr();
+            var resMgr = new SCLib.SCReader();
 
             resMgr.EstablishContext(SCLib.SCardContextScope.System);
             this.reader = new SCLib.SCReader(resMgr);

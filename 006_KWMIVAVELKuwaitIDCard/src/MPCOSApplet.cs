@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
-using SCLib;
+using GALBENO.SELRODEX.Smartcard.PCSC;
+using SCLib = GALBENO.SELRODEX.Smartcard.PCSC;
 
 namespace KW.MIVAVEL.KuwaitIDCard
 {

@@ -74,7 +74,7 @@ namespace EmiratesId.AE.ReadersMgt
         {
             List<string> names = new List<string>();
             context.ListReaders(names);
-            Readers = names.Select(name => new PCSCReader(name)).ToArray();
+            Readers = names.Select(name => new PCSCReader(name, context)).ToArray();
         }
 
         /// <summary>
@@ -102,11 +102,12 @@ namespace EmiratesId.AE.ReadersMgt
 
     public class PCSCReader
     {
-        private SCReader card = new SCReader();
+        private SCReader card;
 
-        public PCSCReader(string readerName)
+        internal PCSCReader(string readerName, SCReader context)
         {
             ReaderName = readerName;
+            card = new SCReader(context);
         }
 
         public string ReaderName { get; private set; }
@@ -128,7 +129,6 @@ namespace EmiratesId.AE.ReadersMgt
 
         internal void Connect()
         {
-            card.EstablishContext(SCardContextScope.System);
             if (!card.Connect(ReaderName, SCardAccessMode.Shared, SCardProtocolIdentifiers.T0OrT1))
             {
                 throw new MiddlewareException("No card in reader " + ReaderName);

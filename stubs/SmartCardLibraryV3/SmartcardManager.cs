@@ -16,11 +16,13 @@ namespace SmartCardLibraryV3
 {
     public class SmartcardManager
     {
+        private static readonly SmartcardManager manager = new SmartcardManager();
+        private readonly SCReader reader = new SCReader();
         private string readerName;
 
         public static SmartcardManager GetManager()
         {
-            return new SmartcardManager();
+            return manager;
         }
 
         public void setReaderName(string name)
@@ -31,7 +33,6 @@ namespace SmartCardLibraryV3
         public ArrayList ListReaders()
         {
             ArrayList readers = new ArrayList();
-            SCReader reader = new SCReader();
             reader.EstablishContext(SCardContextScope.System);
             reader.ListReaders(readers);
             return readers;
@@ -66,7 +67,6 @@ namespace SmartCardLibraryV3
 
         private byte[] readFile(string fileId)
         {
-            SCReader reader = new SCReader();
             reader.EstablishContext(SCardContextScope.System);
             if (!reader.Connect(readerName, SCardAccessMode.Shared, SCardProtocolIdentifiers.T0OrT1))
             {

@@ -13,6 +13,7 @@ namespace omsc
 {
     public class omscGcc
     {
+        private static readonly SCReader reader = new SCReader();
         private Dictionary<string, string> fields = new Dictionary<string, string>();
 
         public omscGcc(string licence)
@@ -34,7 +35,6 @@ namespace omsc
         {
             fields.Clear();
             ErrorCode = 3;
-            SCReader reader = new SCReader();
             reader.EstablishContext(SCardContextScope.System);
             if (!reader.Connect(readerName, SCardAccessMode.Shared, SCardProtocolIdentifiers.T0OrT1))
             {

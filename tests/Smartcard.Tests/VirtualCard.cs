@@ -54,11 +54,12 @@ namespace Smartcard.Tests
             WaitFor(true);
         }
 
+        private static readonly SCReader watcher = new SCReader();
+
         public static bool IsPresent(string readerName)
         {
-            SCReader reader = new SCReader();
-            reader.EstablishContext(SCardContextScope.System);
-            return reader.GetATR(readerName).Length > 0;
+            watcher.EstablishContext(SCardContextScope.System);
+            return watcher.GetATR(readerName).Length > 0;
         }
 
         private void WaitFor(bool present)

@@ -27,6 +27,7 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
         private static readonly int maxAtrSize = isWindows ? 36 : 33;
 
         private IntPtr context = IntPtr.Zero;
+        private SCReader contextHolder;
         private IntPtr card = IntPtr.Zero;
         private IntPtr activeProtocol = IntPtr.Zero;
         private string connectedReaderName;
@@ -39,6 +40,27 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
 
         public SCReader()
         {
+        }
+
+        /// <summary>
+        /// A reader that works in the context that contextHolder established.
+        /// </summary>
+        public SCReader(SCReader contextHolder)
+        {
+            this.contextHolder = contextHolder;
+            context = contextHolder.context;
+        }
+
+        /// <summary>
+        /// Releases the context this reader established (a reader made per card read would
+        /// otherwise hold pcscd's contexts until the host exits).
+        /// </summary>
+        ~SCReader()
+        {
+            if (contextHolder == null && context != IntPtr.Zero)
+            {
+                SCardReleaseContext(context);
+            }
         }
 
         public static SCReader GetManager()
@@ -218,6 +240,13 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
             IntPtr length = (IntPtr)buffer.Length;
             int rc = SCardGetAttrib(card, (IntPtr)capability, buffer, ref length);
             value = rc == 0 ? buffer.Take((int)length.ToInt64()).ToArray() : null;
+            if (rc != 0 && capability == SCardReaderCapability.ATRString && GetATR().Length > 0)
+            {
+                // A driver that does not answer this attribute (vpcd) still reports the card's ATR
+                // with the reader's state.
+                value = GetATR().ToByteArray();
+                rc = 0;
+            }
             return rc;
         }
 

@@ -23,7 +23,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 		private const string ENGLISH_NAME_2 = "LATIN-NAME-2";
 		private const string ENGLISH_NAME_3 = "LATIN-NAME-3";
 		private const string ENGLISH_NAME_4 = "LATIN-NAME-4";
-		private const string EXTENSION_NAME = "KSA";
+		private const string EXTENSION_NAME = "KWT";
 		private const string GENDER = "SEX-LATIN-TEXT";
 		private const string IDNUMBER = "CIVIL-NO";
 		private const string NATIONALITY = "NATIONALITY-LATIN-ALPHA-CODE";
@@ -196,7 +196,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 		}
 
 		/// <summary>
-		/// Decodes by running opj_decompress.exe from the assembly folder on temporary files. The
+		/// Decodes by running opj_decompress from the assembly folder on temporary files. The
 		/// input is written as .j2k and the output read back as .bmp, then re-encoded as JPEG at
 		/// quality 75. Returns null when the process cannot start or exits nonzero.
 		/// </summary>
@@ -211,8 +211,8 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 				tempInputFileName,
 				tempOutFileName
 			);
-			var openJpegPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly()
-				.Location) + "\\opj_decompress.exe";
+			var openJpegPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly()
+				.Location), "opj_decompress");
 
 			logger.InfoFormat("Converting JP2 To Bmp, J2K={0}, BMP={1}, OpenJPEGPath={2}, Arg={3}", tempInputFileName,
 				tempOutFileName, openJpegPath, parameters);
