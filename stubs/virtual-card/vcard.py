@@ -184,6 +184,16 @@ class Card:
         offset = (p1 << 8) | p2
         return self.hold(self.ef.data[offset:offset + data[0]])
 
+    def ins_80_52(self, p1, p2, data, le):
+        """The Qatar buffer read of the selected object: data byte 1 picks the buffer (its child
+        file 01, tag/length, or 02, value), data byte 2 the length, P1-P2 the offset; the bytes
+        then fetched with GET RESPONSE."""
+        buffer = self.df.child("%02X" % data[0]) if len(data) == 2 else None
+        if buffer is None:
+            return b"\x6A\x82"
+        offset = (p1 << 8) | p2
+        return self.hold(buffer.data[offset:offset + data[1]])
+
     def ins_C0(self, p1, p2, data, le):
         if not self.pending:
             return b"\x69\x85"

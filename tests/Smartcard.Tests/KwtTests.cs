@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using GALBENO.SELRODEX.Smartcard.IDCardManager;
-using KW.MIVAVEL.KuwaitIDCard;
 using Xunit;
 
 namespace Smartcard.Tests
@@ -40,7 +39,7 @@ namespace Smartcard.Tests
         {
             using (new VirtualCard("kwt.json"))
             {
-                GemCard card = new GemCard();
+                KW.MIVAVEL.KuwaitIDCard.GemCard card = new KW.MIVAVEL.KuwaitIDCard.GemCard();
                 Assert.True(card.ReadCard());
                 Assert.Equal("Sample Citizen Card", card.CardClass);
                 Assert.Equal("1122334455", card.CardSerial);
@@ -53,7 +52,7 @@ namespace Smartcard.Tests
         {
             using (new VirtualCard(PcscTests.SampleCard, VirtualCard.Reader1))
             {
-                InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => new GemCard().ReadCard(VirtualCard.Reader1, false));
+                InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => new KW.MIVAVEL.KuwaitIDCard.GemCard().ReadCard(VirtualCard.Reader1, false));
                 Assert.Equal("No valid Kuwait CivilID detected.", error.Message);
             }
         }

@@ -157,6 +157,11 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
             return SCardBeginTransaction(card);
         }
 
+        public int EndTransaction(SCardDisposition disposition)
+        {
+            return SCardEndTransaction(card, (IntPtr)disposition);
+        }
+
         /// <summary>
         /// Sends a command APDU; the response keeps its status bytes. Returns the PC/SC result.
         /// </summary>
@@ -442,6 +447,9 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
 
         [DllImport("winscard.dll")]
         private static extern int SCardBeginTransaction(IntPtr card);
+
+        [DllImport("winscard.dll")]
+        private static extern int SCardEndTransaction(IntPtr card, IntPtr disposition);
 
         [DllImport("winscard.dll")]
         private static extern int SCardTransmit(IntPtr card, IntPtr sendPci, byte[] sendBuffer, IntPtr sendLength, IntPtr receivePci, byte[] receiveBuffer, ref IntPtr receiveLength);
