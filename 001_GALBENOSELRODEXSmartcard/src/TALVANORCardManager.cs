@@ -454,12 +454,12 @@ namespace GALBENO.SELRODEX.Smartcard
 
         public bool GetMOCBiometricInfo(string readerName, out int fingerId)
         {
-            throw new NotImplementedException();
+            return identifiedCardAgent.GetBiometricInfo(readerName, out fingerId);
         }
 
         public bool VerifyBiometricInfoWithImageArray(string readerName, byte[] fingerprintImage)
         {
-            throw new NotImplementedException();
+            return identifiedCardAgent.PerformMOC(readerName, fingerprintImage);
         }
         public bool CaptureAndVerifyFingerprint(string readerName)
         {

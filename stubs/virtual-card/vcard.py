@@ -21,6 +21,9 @@ The card file (JSON) describes the card's contents; every answer is worked out f
   "commands":    [{"prefix": hex, "data": value, "getResponse": bool}] the card's own commands
                  (a serial number, a challenge): the data and 9000, or 61xx and the data held
                  for GET RESPONSE.
+  "biometric":   {"header": value, "reference": value} an enrolled finger for match-on-card:
+                 the public header that B0 34 reads, and the verification data that the B0 32
+                 segments must add up to.
 A select whose P2 asks for control data (not 0C) answers 61xx with the file's "fcp" held for
 GET RESPONSE, or 9000 where the file has none or says "answer": "9000".
 """
@@ -88,6 +91,8 @@ class Card:
         self.applets = [Node(a, None, base) for a in spec.get("applets", [])]
         self.objects = {k.upper(): value_bytes(v, base) if not isinstance(v, str) else bytes.fromhex(v)
                         for k, v in spec.get("dataObjects", {}).items()}
+        self.biometric = {k: value_bytes(v, base) for k, v in spec.get("biometric", {}).items()}
+        self.verification = b""
         self.commands = [(bytes.fromhex(c["prefix"]), value_bytes(c["data"], base), c.get("getResponse", False))
                          for c in spec.get("commands", [])]
         self.reset()
@@ -193,6 +198,25 @@ class Card:
             return b"\x6A\x82"
         offset = (p1 << 8) | p2
         return self.hold(buffer.data[offset:offset + data[1]])
+
+    def ins_B0_34(self, p1, p2, data, le):
+        """Match-on-card: the public biometric header, padded to Le."""
+        header = self.biometric.get("header")
+        if header is None:
+            return b"\x6A\x82"
+        size = le or 256
+        return header[:size].ljust(size, b"\x00") + OK
+
+    def ins_B0_32(self, p1, p2, data, le):
+        """Match-on-card verification data in segments: P2 00 starts, 01 goes on, 02 finishes
+        and answers 9000 when the data is the enrolled reference, 6300 when it is not."""
+        if "reference" not in self.biometric:
+            return b"\x6A\x82"
+        if p2 == 0x02:
+            matched, self.verification = self.verification == self.biometric["reference"], b""
+            return OK if matched else b"\x63\x00"
+        self.verification = data if p2 == 0x00 else self.verification + data
+        return OK
 
     def ins_C0(self, p1, p2, data, le):
         if not self.pending:

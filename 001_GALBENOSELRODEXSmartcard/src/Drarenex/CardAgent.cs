@@ -6,6 +6,7 @@ using GALBENO.SELRODEX.Smartcard.SharedLogger;
 using log4net;
 using System.Reflection;
 using GALBENO.SELRODEX.Smartcard.PCSC;
+using GALBENO.SELRODEX.Smartcard.MatchOnCards;
 
 namespace GALBENO.SELRODEX.Smartcard.Drarenex
 {
@@ -125,12 +126,12 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
         #region Public Methods
         public virtual bool GetBiometricInfo(string readerName, out int fingerId)
         {
-            throw new NotImplementedException("MOC Not supported/Implemented");
+            return new PreciseFingerprintCaptureForm(readerName).getBioMOCTemplate(readerName, out fingerId);
         }
 
         public virtual bool PerformMOC(string readerName, byte[] fingerprintImage)
         {
-            throw new NotImplementedException("MOC Not supported/Implemented");
+            return new PreciseFingerprintCaptureForm(readerName).PerformMOCWithImage(readerName, fingerprintImage);
         }
 
         /// <summary>
@@ -207,7 +208,11 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
 
         public virtual bool performPreciseCaptureAndVerificationMOC(string readerName)
         {
-            throw new System.NotImplementedException("Capture/Verification Not implemented for this card.");
+            using (PreciseFingerprintCaptureForm form = new PreciseFingerprintCaptureForm(readerName))
+            {
+                form.ShowDialog();
+                return form.MOCResult;
+            }
         }
         #endregion
     }

@@ -123,6 +123,8 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
                 toolkit.CreateVerificationTemplateFromImage(verifyMoCImage, headerTemplate, out verifyMoCTemplate);
                 log.Debug("Verification template creation done");
                 uxInfoLabel.Text = "Perform MoC...";
+                // The capture is done: the card is connected again for the verification commands.
+                reader.Connect(readerName, SCardAccessMode.Exclusive, SCardProtocolIdentifiers.T0 | SCardProtocolIdentifiers.T1);
                 // Now, perform Match-on-Card
                 // Use SELRODEX extension API to perform Match-on-Card
                 log.Debug("Starting MOC, sending created template to SC");
