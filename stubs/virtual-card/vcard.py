@@ -92,7 +92,6 @@ class Card:
         self.objects = {k.upper(): value_bytes(v, base) if not isinstance(v, str) else bytes.fromhex(v)
                         for k, v in spec.get("dataObjects", {}).items()}
         self.biometric = {k: value_bytes(v, base) for k, v in spec.get("biometric", {}).items()}
-        self.verification = b""
         self.commands = [(bytes.fromhex(c["prefix"]), value_bytes(c["data"], base), c.get("getResponse", False))
                          for c in spec.get("commands", [])]
         self.reset()
@@ -101,6 +100,7 @@ class Card:
         self.df = self.mf
         self.ef = None
         self.pending = b""
+        self.verification = b""
 
     # ISO 7816-4 ------------------------------------------------------------------------------
     def answer(self, apdu):
