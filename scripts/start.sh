@@ -8,6 +8,7 @@ card=$1; shift
 bash scripts/pcscd.sh || exit 1
 python3 stubs/virtual-card/vcard.py "$card" &
 cardpid=$!
-trap 'kill $cardpid 2>/dev/null' EXIT
+# On exit the card is taken out, and pcscd given time to see it go before another start.
+trap 'kill $cardpid 2>/dev/null; wait $cardpid 2>/dev/null; sleep 1' EXIT
 sleep 1
 mono install/CardReaderExample.exe "$@"
