@@ -23,7 +23,7 @@ namespace Smartcard.Tests
                 Assert.Equal("M", data.Gender);
                 Assert.Equal("03/11/1988", data.BirthDate);
                 Assert.Equal("14/02/2029", data.CardexpiryDate);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(VirtualCard.RepoRoot, "tests/Smartcard.Tests/cards/photo.jpg")), data.Photo);
+                Assert.Equal(File.ReadAllBytes(VirtualCard.CardFile("photo.jpg")), data.Photo);
             }
         }
 

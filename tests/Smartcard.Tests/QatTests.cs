@@ -25,7 +25,7 @@ namespace Smartcard.Tests
                 Assert.Equal("14/11/1987", data.BirthDate);
                 Assert.Equal("05/03/2030", data.CardexpiryDate);
                 Assert.Equal("QAT", data.NationalityCode);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(VirtualCard.RepoRoot, "tests/Smartcard.Tests/cards/photo.jpg")), data.Photo);
+                Assert.Equal(File.ReadAllBytes(VirtualCard.CardFile("photo.jpg")), data.Photo);
             }
         }
 

@@ -28,7 +28,7 @@ namespace Smartcard.Tests
                 Assert.Equal("SOFTWARE ENGINEER", data.OccupationEnglish);
                 Assert.Equal("EMIRATES TECH LLC", data.SponserNameEnglish);
                 Assert.Equal("12345", data.SponserId);
-                Assert.Equal(File.ReadAllBytes(Path.Combine(VirtualCard.RepoRoot, "tests/Smartcard.Tests/cards/photo.jpg")), data.Photo);
+                Assert.Equal(File.ReadAllBytes(VirtualCard.CardFile("photo.jpg")), data.Photo);
             }
         }
 

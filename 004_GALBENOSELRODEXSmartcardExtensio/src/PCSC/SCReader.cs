@@ -245,12 +245,16 @@ namespace GALBENO.SELRODEX.Smartcard.PCSC
             IntPtr length = (IntPtr)buffer.Length;
             int rc = SCardGetAttrib(card, (IntPtr)capability, buffer, ref length);
             value = rc == 0 ? buffer.Take((int)length.ToInt64()).ToArray() : null;
-            if (rc != 0 && capability == SCardReaderCapability.ATRString && GetATR().Length > 0)
+            if (rc != 0 && capability == SCardReaderCapability.ATRString)
             {
                 // A driver that does not answer this attribute (vpcd) still reports the card's ATR
                 // with the reader's state.
-                value = GetATR().ToByteArray();
-                rc = 0;
+                string atr = GetATR();
+                if (atr.Length > 0)
+                {
+                    value = atr.ToByteArray();
+                    rc = 0;
+                }
             }
             return rc;
         }
