@@ -49,22 +49,34 @@ namespace GALBENO.SELRODEX.Smartcard
 
             scReader.Transmit(SCUtil.ToByteArray("00A404000BF000000078010001435052"), out Response);
 
-            fetchPersonalInfo();
-            if (IsIncludePhoto || IsIncludeSigature)
+            try
             {
-                fetchBiometricInfo();
+                fetchPersonalInfo();
+                if (IsIncludePhoto || IsIncludeSigature)
+                {
+                    fetchBiometricInfo();
+                }
+                if (IsIncludeAddress)
+                {
+                    fetchAddressInfo();
+                }
+                if (IsIncludeImmigrationInfo)
+                {
+                    fetchImmigrationInfo();
+                }
             }
-            if (IsIncludeAddress)
+            catch (ApplicationException ex)
             {
-                fetchAddressInfo();
+                // A chunk the card would not read fails the whole read.
+                log.WarnFormat("Card read failed, {0}", ex.Message);
+                return false;
             }
-            if (IsIncludeImmigrationInfo)
+            finally
             {
-                fetchImmigrationInfo();
+                // Eject is used here, unlike the Leave used while probing the card structure, on
+                // every way out; personal info is read even when IncludePersonInfo is false.
+                scReader.Disconnect(SCardDisposition.Eject);
             }
-            // Eject is used here, unlike the Leave used while probing the card structure; personal
-            // info is read even when IncludePersonInfo is false.
-            scReader.Disconnect(SCardDisposition.Eject);
             return true;
         }
 
@@ -234,19 +246,16 @@ namespace GALBENO.SELRODEX.Smartcard
                 Cmd.P1 = AddressIndicator[1];
                 Cmd.P2 = AddressIndicator[0];
                 Cmd.Le = 0;
-                // The requested length in the data field is capped at 255 but uses the full
-                // Length, not the bytes still remaining.
-                if (Length > 0XFF) Cmd.SetData(new byte[] { Convert.ToByte(0XFF) });
-                else Cmd.SetData(new byte[] { Convert.ToByte(Length) });
+                // The requested length in the data field is the bytes still remaining, at most 255.
+                NextLength = (Length - (TempOffSet - Offset)) > 0XFF ? 0XFF : Length - (TempOffSet - Offset);
+                Cmd.SetData(new byte[] { Convert.ToByte(NextLength) });
 
                 SmartCardResponeseData.ClearData();
                 scReader.Transmit(Cmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData);
 
-                // A failed read command returns null, which callers pass straight to their
-                // parsers.
-                if (!SmartCardResponeseData.ParseResponseData()) return null;
+                // A failed read command fails the whole read, so no parser gets a missing chunk.
+                if (!SmartCardResponeseData.ParseResponseData()) throw new ApplicationException(SmartCardResponeseData.ResponseMessage);
 
-                NextLength = (Length - (TempOffSet - Offset)) > 0XFF ? 0XFF : Length - (TempOffSet - Offset);
                 Cmd.Clear();
 
                 Cmd.CLA = 0x00;
@@ -257,10 +266,9 @@ namespace GALBENO.SELRODEX.Smartcard
 
                 SmartCardResponeseData.ClearData();
                 scReader.Transmit(Cmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData);
-                SmartCardResponeseData.ParseResponseData();
+                // A failed GET RESPONSE, or one shorter than NextLength, fails the read the same way.
+                if (!SmartCardResponeseData.ParseResponseData() || SmartCardResponeseData.SCResponseData.Length < NextLength) throw new ApplicationException(SmartCardResponeseData.ResponseMessage);
 
-                // Copies exactly NextLength bytes, so a GET RESPONSE reply shorter than that
-                // throws.
                 Array.Copy(SmartCardResponeseData.SCResponseData, 0, ReturnData, TempOffSet - Offset, NextLength);
                 TempOffSet += NextLength;
 

@@ -131,7 +131,7 @@ namespace GALBENO.SELRODEX.Smartcard
             string addr1, bldNo, bldAlpha, roadNo, roadName, blockNo, blockName, gov, govname;
             StringBuilder addrEn = new StringBuilder();
 
-            addr1 = !cpr5.FlatNo.Equals(0) ? "Flat/Villa " + cpr5.FlatNo : "";
+            addr1 = !string.IsNullOrEmpty(cpr5.FlatNo) ? "Flat/Villa " + cpr5.FlatNo : "";
             addrEn.Append(addr1);
 
             bldNo = string.IsNullOrEmpty(cpr5.BuildingNo) ? "" : " Bldg #:" + cpr5.BuildingNo;
@@ -155,9 +155,8 @@ namespace GALBENO.SELRODEX.Smartcard
             gov = string.IsNullOrEmpty(cpr5.GovernorateNo) ? "" : " Gov #:" + cpr5.GovernorateNo;
             addrEn.Append(gov);
 
-            // Needs more than two entries although only the first two are used, so a two-entry
-            // lookup result adds no governorate name here.
-            if (govName != null && govName.Length > 2)
+            // The lookup gives two entries, the English and the Arabic name.
+            if (govName != null && govName.Length > 1)
             {
                 govname = string.IsNullOrEmpty(govName[0]) ? "" : " Gov Name:" + govName[0] + "/" + govName[1];
                 addrEn.Append(govname);
@@ -355,7 +354,7 @@ namespace GALBENO.SELRODEX.Smartcard
             smartcardData.EnglishFullName = smartcardData.EnglishFullName.TrimEnd();
 
             string[] namesAr = { cpr1.FirstNameArabic, cpr1.MiddleName1Arabic, cpr1.MiddleName2Arabic, cpr1.MiddleName3Arabic, cpr1.MiddleName4Arabic, cpr1.LastNameArabic };
-            // The Arabic full name keeps its trailing space, unlike the English one.
+            // The trailing space is removed after the loop, as for the English name.
             foreach (var item in namesAr)
             {
                 log.DebugFormat("ARA Name=[{0}]", item);
@@ -365,6 +364,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("Arabic FullName=[{0}]", smartcardData.ArabicFullName);
             }
 
+            smartcardData.ArabicFullName = smartcardData.ArabicFullName.TrimEnd();
             smartcardData.Gender = cpr1.Gender;
 
             //birth date

@@ -143,9 +143,9 @@ namespace GALBENO.SELRODEX.Smartcard
         private string constructAddress(CPR5 cpr5, string[] govName)
         {
             StringBuilder sbAddress = new StringBuilder();
-            // A FlatNo equal to 0 means there is no flat, and the part is omitted. Every part that
+            // An empty FlatNo means there is no flat, and the part is omitted. Every part that
             // is present adds its own leading space, so the result may start with a space.
-            string flaVill = (!cpr5.FlatNo.Equals(0)) ? "Flat/Villa " + cpr5.FlatNo : "";
+            string flaVill = (!string.IsNullOrEmpty(cpr5.FlatNo)) ? "Flat/Villa " + cpr5.FlatNo : "";
             sbAddress.Append(flaVill);
             string bldgNo = (string.IsNullOrEmpty(cpr5.BuildingNo)) ? "" : " Bldg #:" + cpr5.BuildingNo;
             sbAddress.Append(bldgNo);
@@ -163,9 +163,9 @@ namespace GALBENO.SELRODEX.Smartcard
             sbAddress.Append(govNo);
             if (govName != null)
             {
-                // The governorate name is added only when the lookup returns more than two
-                // entries. fetchAddressInfo reads entries 0 and 1 whenever the array is non-null.
-                if (govName.Length > 2)
+                // The governorate name is added when the lookup returns its two entries, which
+                // fetchAddressInfo reads whenever the array is non-null.
+                if (govName.Length > 1)
                 {
                     string govN = (string.IsNullOrEmpty(govName[0])) ? "" : " Gov Name:" + govName[0] + "/" + govName[1];
                     sbAddress.Append(govN);
@@ -355,12 +355,13 @@ namespace GALBENO.SELRODEX.Smartcard
                 cpr1.LastNameArabic
             };
 
-            // Unlike the English name, the trailing separator is kept on the Arabic full name.
+            // As with the English name, the trailing separator is trimmed after the loop.
             foreach (string eName in arbNames)
             {
                 string eNameTrimed = eName.Trim();
                 smartcardData.ArabicFullName += (string.IsNullOrEmpty(eNameTrimed)) ? "" : eNameTrimed + " ";
             }
+            smartcardData.ArabicFullName = smartcardData.ArabicFullName.Trim();
 
             log.DebugFormat("Arabic Name ={0}", smartcardData.ArabicFullName);
             smartcardData.Gender = cpr1.Gender;

@@ -170,7 +170,7 @@ namespace GALBENO.SELRODEX.Smartcard
             StringBuilder sb = new StringBuilder();
             // Each part is added only when present, so an address with no flat and no building
             // begins with a leading space.
-            string v = (!cpr5.FlatNo.Equals(0)) ? ("Flat/Villa " + cpr5.FlatNo) : "";
+            string v = (!string.IsNullOrEmpty(cpr5.FlatNo)) ? ("Flat/Villa " + cpr5.FlatNo) : "";
             sb.Append(v);
             v = (String.IsNullOrEmpty(cpr5.BuildingNo)) ? "" : " Bldg #:" + cpr5.BuildingNo;
             sb.Append(v);
@@ -187,9 +187,9 @@ namespace GALBENO.SELRODEX.Smartcard
             v = (String.IsNullOrEmpty(cpr5.GovernorateNo)) ? "" : " Gov #:" + cpr5.GovernorateNo;
             sb.Append(v);
 
-            // The governorate name is appended only when the lookup returns more than two entries,
-            // while fetchAddressInfo stores the names when the array is merely non-null.
-            if (govName != null && govName.Length > 2)
+            // The governorate name is appended when the lookup returns its two entries, as
+            // fetchAddressInfo stores the names when the array is non-null.
+            if (govName != null && govName.Length > 1)
             {
                 v = (String.IsNullOrEmpty(govName[0])) ? "" : " Gov Name:" + govName[0] + "/" + govName[1];
                 sb.Append(v);
@@ -429,8 +429,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("Arabic FullName=[{0}]", smartcardData.ArabicFullName);
                 
             }
-            // Unlike the English name, the Arabic full name keeps its trailing space because no
-            // Trim follows this loop.
+            smartcardData.ArabicFullName = smartcardData.ArabicFullName.Trim();
             smartcardData.Gender = cpr1.Gender;
             var bDate = cpr1.DateOfBirth;
             if (bDate.Length == 8)

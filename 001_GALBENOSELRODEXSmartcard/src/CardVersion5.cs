@@ -144,9 +144,9 @@ namespace GALBENO.SELRODEX.Smartcard
             var iReturnAddress = new System.Text.StringBuilder(80);
 
             String w_temp;
-            // A FlatNo of 0 is treated as no flat, and that part of the address is left out. Each
+            // An empty FlatNo is treated as no flat, and that part of the address is left out. Each
             // remaining part is appended only when it is non-empty.
-            w_temp = cpr5.FlatNo.Equals(0) ? "" : "Flat/Villa " + cpr5.FlatNo;
+            w_temp = string.IsNullOrEmpty(cpr5.FlatNo) ? "" : "Flat/Villa " + cpr5.FlatNo;
             iReturnAddress.Append(w_temp);
 
             w_temp = String.IsNullOrEmpty(cpr5.BuildingNo) ? "" : " Bldg #:" + cpr5.BuildingNo;
@@ -170,9 +170,9 @@ namespace GALBENO.SELRODEX.Smartcard
             w_temp = String.IsNullOrEmpty(cpr5.GovernorateNo) ? "" : " Gov #:" + cpr5.GovernorateNo;
             iReturnAddress.Append(w_temp);
 
-            // The governorate name is only appended when the lookup array has more than two
-            // entries. Index 0 is the English name and index 1 the Arabic name.
-            if (govName != null && govName.Length > 2)
+            // The governorate name is appended when the lookup array has its two entries. Index 0
+            // is the English name and index 1 the Arabic name.
+            if (govName != null && govName.Length > 1)
             {
 
                 w_temp = String.IsNullOrEmpty(govName[0]) ? "" : " Gov Name:" + govName[0] + "/" + govName[1];

@@ -96,8 +96,8 @@ namespace GALBENO.SELRODEX.Smartcard
 
                 fetchPassportInfo();
 
-                // The photo fetch also reads the signature when IsIncludeSigature is set.
-                if (IsIncludePhoto)
+                // The biometric fetch reads the photo and the signature, each when asked for.
+                if (IsIncludePhoto || IsIncludeSigature)
                     fetchNewBiometricInfo();
 
                 if (IsIncludeAddress)
@@ -182,7 +182,7 @@ namespace GALBENO.SELRODEX.Smartcard
         {
             StringBuilder builder = new StringBuilder();
 
-            String flatNo = (!smartcardData.FlatNo.Equals(0)) ? "Flat/Villa " + smartcardData.FlatNo : "";
+            String flatNo = (!string.IsNullOrEmpty(smartcardData.FlatNo)) ? "Flat/Villa " + smartcardData.FlatNo : "";
             builder.Append(flatNo);
 
             String bldNo = (string.IsNullOrEmpty(smartcardData.BuildingNo)) ? "" : " Bldg #:" + smartcardData.BuildingNo;
@@ -215,7 +215,7 @@ namespace GALBENO.SELRODEX.Smartcard
         {
             StringBuilder builder = new StringBuilder();
 
-            String flatNo = (!cpr5.FlatNo.Equals(0)) ? "Flat/Villa " + cpr5.FlatNo : "";
+            String flatNo = (!string.IsNullOrEmpty(cpr5.FlatNo)) ? "Flat/Villa " + cpr5.FlatNo : "";
             builder.Append(flatNo);
 
             String bldNo = (string.IsNullOrEmpty(cpr5.BuildingNo)) ? "" : " Bldg #:" + cpr5.BuildingNo;
@@ -1133,7 +1133,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
         /// <summary>
         /// Data is taken with GET RESPONSE in chunks of at most 256 bytes, and the offset moves on
-        /// by the full reply length.
+        /// by the data bytes of each reply, its status word left off.
         /// </summary>
         private byte[] RetrieveFileData(int fileSize)
         {
@@ -1146,7 +1146,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 byte[] readCommand = new byte[] { 0x00, 0xC0, 0x00, 0x00, (byte)chunkSize };
                 byte[] readResponse = null;
 
-                if (scReader.TransmitV3(readCommand, out readResponse) != SCardError.Success || readResponse == null || readResponse.Length < 2)
+                if (scReader.TransmitV3(readCommand, out readResponse) != SCardError.Success || readResponse == null || readResponse.Length <= 2)
                 {
                     log.Error("Failed to retrieve file chunk.");
                     log.ErrorFormat("Response: {0}", readResponse == null ? "null" : BitConverter.ToString(readResponse));
@@ -1156,8 +1156,8 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.Debug("Retrieved chunk: " + BitConverter.ToString(readResponse));
 
                 // Copy retrieved data chunk to the main data array
-                Array.Copy(readResponse, 0, data, offset, readResponse.Length);
-                offset += readResponse.Length;
+                Array.Copy(readResponse, 0, data, offset, readResponse.Length - 2);
+                offset += readResponse.Length - 2;
             }
 
             return data;
@@ -1363,9 +1363,9 @@ namespace GALBENO.SELRODEX.Smartcard
             byte[] commandApdu = new byte[5];
             commandApdu[0] = 0x00; // CLA
             commandApdu[1] = 0xB0; // INS for Read Binary
-            commandApdu[2] = 0x00; // P1
-            commandApdu[3] = 0x00; // P2
-            commandApdu[4] = 0xFF; // Le (Length of expected response), 0xFF = 255.
+            commandApdu[2] = (byte)((offset >> 8) & 0xFF); // P1, the offset's high byte
+            commandApdu[3] = (byte)(offset & 0xFF); // P2, the offset's low byte
+            commandApdu[4] = (byte)chunkSize; // Le (Length of expected response)
 
             // Log the command APDU as a single hex string
             log.DebugFormat("Sending APDU Command: {0}", BitConverter.ToString(commandApdu));
@@ -1437,7 +1437,8 @@ namespace GALBENO.SELRODEX.Smartcard
             /// </summary>
             public void Parse(byte[] data)
             {
-                int start = FindStartIndex(data);
+                // A file that could not be read (null) stores nothing, as a missing 9F01 does.
+                int start = data == null ? -1 : FindStartIndex(data);
                 if (start == -1)
                 {
                     // Start tag (9F01) not found

@@ -55,6 +55,8 @@ public class InputDialog
         // The text is copied back whatever the result, so callers must check for OK before
         // trusting value.
         value = textBox.Text;
+        // The modal form and its controls are released once the text is read.
+        form.Dispose();
 
         return dialogResult;
     }

@@ -35,7 +35,8 @@ namespace GALBENO.SELRODEX.Smartcard
 
         //drarenex card ATR 
         private static string[] supportedATRs = new string[]{ "3B670000A81041",
-        "3B670000A81041001F9","3B7A9600008065A2010101","3B888001E1F35E1177","3B7A9600008065A20101013D72D643","3B88800100883C1F77819500C1"};
+        "3B670000A81041001F9","3B7A9600008065A2010101","3B888001E1F35E1177","3B7A9600008065A20101013D72D643","3B88800100883C1F77819500C1",
+        BIDCardV4ATR, BIDCardV4ATR_2, BIDCardV5ATR};
 
         #region Enums
         public const string SELECT_SELRODEX_APPLET = "00A404000DD4990000010101000100000001";
@@ -183,7 +184,9 @@ namespace GALBENO.SELRODEX.Smartcard
         }
         public bool IsATRSupported(string cardATR)
         {
-            return System.Array.Exists(supportedATRs, delegate(string s) { return s.Equals(cardATR); });
+            // A card's ATR is supported when it is listed, or begins with a listed ATR as
+            // getInsertedCardType matches it.
+            return System.Array.Exists(supportedATRs, delegate(string s) { return s.Equals(cardATR) || (cardATR != null && cardATR.StartsWith(s)); });
         }
 
         public bool ReadInsertedCard()
@@ -410,8 +413,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 case CardType.BIDCardV5ATRContactLess:
                     return cardVersion5;
             }
-            // UNKNOWN yields null, and readInsertedCard dereferences the agent at once, so an
-            // unrecognised ATR throws NullReferenceException.
+            // UNKNOWN yields null, and readInsertedCard then answers false.
             return null;
         }
 
@@ -430,6 +432,10 @@ namespace GALBENO.SELRODEX.Smartcard
              // Kept in a field so CaptureAndVerifyFingerprint can use the same agent; calling that
              // before any read throws.
              identifiedCardAgent = getIdentifiedCardAgent(scReaderName, insertedCardATR);
+             if (identifiedCardAgent == null)
+             {
+                 return false;
+             }
              identifiedCardAgent.IsIncludePersonInfo = IncludePersonInfo;
              identifiedCardAgent.IsIncludePhoto = IncludePhoto;
              identifiedCardAgent.IsIncludeSigature = IncludeSigature;

@@ -11,9 +11,8 @@ using System.Reflection;
 namespace GALBENO.SELRODEX.Smartcard
 {
     /// <summary>
-    /// Reads and writes an XML shape of its own: ReadXml expects item elements with key and value
-    /// child elements, while WriteXml emits key and value as attributes, so its own output does not
-    /// read back through ReadXml.
+    /// Reads and writes an XML shape of its own: item elements carrying key and value as
+    /// attributes, a byte array value as base64 text.
     /// </summary>
     [XmlRootAttribute("dictionary")]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
@@ -30,9 +29,6 @@ namespace GALBENO.SELRODEX.Smartcard
 
         public void ReadXml(System.Xml.XmlReader reader)
         {
-            var keySerializer = new XmlSerializer(typeof(TKey));
-            var valueSerializer = new XmlSerializer(typeof(TValue));
-
             // Must be captured before Read(), because an empty element has no end tag to consume
             // afterwards.
             bool wasEmpty = reader.IsEmptyElement;
@@ -45,20 +41,16 @@ namespace GALBENO.SELRODEX.Smartcard
             // tag.
             while (reader.NodeType != System.Xml.XmlNodeType.EndElement)
             {
-                reader.ReadStartElement("item");
-
-                reader.ReadStartElement("key");
-                TKey key = (TKey)keySerializer.Deserialize(reader);
-                reader.ReadEndElement();
-
-                reader.ReadStartElement("value");
-                TValue value = (TValue)valueSerializer.Deserialize(reader);
-                reader.ReadEndElement();
+                reader.MoveToContent();
+                TKey key = (TKey)Convert.ChangeType(reader.GetAttribute("key"), typeof(TKey));
+                // An item without a value attribute held a null value.
+                string valueText = reader.GetAttribute("value");
+                TValue value = valueText == null ? default(TValue) : (TValue)(typeof(TValue) == typeof(byte[]) ? Convert.FromBase64String(valueText) : Convert.ChangeType(valueText, typeof(TValue)));
 
                 // Add throws on a duplicate key, so XML repeating a key fails the whole read.
                 this.Add(key, value);
 
-                reader.ReadEndElement();
+                reader.Skip();
                 // Skips whitespace between items so the EndElement check sees the next real node.
                 reader.MoveToContent();
 

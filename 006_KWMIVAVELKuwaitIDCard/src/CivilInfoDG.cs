@@ -46,9 +46,9 @@ namespace KW.MIVAVEL.KuwaitIDCard
             AddNewDataField("FLOOR-NO", FieldTypes.UTF8Arabic, 5);
             AddNewDataField("BLOOD-TYPE", FieldTypes.ASCII, 5);
             AddNewDataField("GUARDIAN-CIVIL-ID-NO", FieldTypes.ASCII, 12);
-            // The ASCII fields total 183 bytes and the UTF8Arabic fields total 194 characters,
-            // which is 388 bytes. The sum is 571.
-            m_ExpectedDataLength = 571;
+            // The ASCII fields total 173 bytes and the UTF8Arabic fields total 201 characters,
+            // which is 402 bytes. The sum is 575.
+            m_ExpectedDataLength = 575;
         }
     }
 }

@@ -210,9 +210,9 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
         /// <returns>True if the ATR string is supported</returns>
         public bool IsATRSupported(string cardATR)
         {
-            // This is an exact, case-sensitive comparison against each entry, so every character
-            // of the card's ATR must match. A null cardATR returns false.
-            return Array.Exists<string>(supportedATRs, delegate(string s) { return s.Equals(cardATR); });
+            // An exact, case-sensitive comparison against each entry; an entry ending in '*' matches
+            // every ATR that begins with the part before it. A null cardATR returns false.
+            return Array.Exists<string>(supportedATRs, delegate(string s) { return s.EndsWith("*") ? cardATR != null && cardATR.StartsWith(s.TrimEnd('*')) : s.Equals(cardATR); });
         }
 
 
@@ -284,7 +284,6 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
                 // ArgumentException.
                 smartcardData.SponserId = BitConverter.ToInt16(cardHolder.SponsorNumber, 0).ToString();
 
-                readerMgr.CloseContext();
                 return true;
             }
             catch (MiddlewareException ex)
@@ -293,6 +292,11 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
                 // Only MiddlewareException is wrapped, with the original as the inner exception.
                 // Any other exception reaches the caller unchanged.
                 throw new ApplicationException("UAE MiddlewareException", ex);
+            }
+            finally
+            {
+                // The context is closed on every way out, the exceptions included.
+                readerMgr.CloseContext();
             }
             
         }

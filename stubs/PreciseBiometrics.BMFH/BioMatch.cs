@@ -127,7 +127,17 @@ namespace PreciseBiometrics.BMFH
 
         public BM_ReturnCode ImportImageFromBitmap(byte[] bitmap, out BM_Image image)
         {
-            image = new BM_Image(new Bitmap(new MemoryStream(bitmap)));
+            image = null;
+            try
+            {
+                // The copy reads the picture, so bytes that are no image fail here.
+                image = new BM_Image(new Bitmap(Image.FromStream(new MemoryStream(bitmap))));
+            }
+            catch (ArgumentException)
+            {
+                // Bytes that are no image.
+                return BM_ReturnCode.ERROR;
+            }
             return BM_ReturnCode.OK;
         }
 

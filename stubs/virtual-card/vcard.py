@@ -183,10 +183,12 @@ class Card:
 
     def ins_80_B4(self, p1, p2, data, le):
         """The TALVANOR V1 read: offset in P1-P2, length in the data byte, the bytes then
-        fetched with GET RESPONSE."""
+        fetched with GET RESPONSE; a read past the end of the file is refused (6700)."""
         if self.ef is None or not data:
             return b"\x69\x86"
         offset = (p1 << 8) | p2
+        if offset + data[0] > len(self.ef.data):
+            return b"\x67\x00"
         return self.hold(self.ef.data[offset:offset + data[0]])
 
     def ins_80_52(self, p1, p2, data, le):

@@ -1,5 +1,7 @@
+using System;
 using System.Threading;
 using GALBENO.SELRODEX.Smartcard.IDCardManager;
+using GALBENO.SELRODEX.Smartcard.IDCardManager.COM;
 using Xunit;
 
 namespace Smartcard.Tests
@@ -12,6 +14,19 @@ namespace Smartcard.Tests
             string answer = new CardManager().TestSmartCardComActivation("");
             Assert.StartsWith("GALBENO.SELRODEX.Smartcard.IDCardManager.CardManager, GALBENO.SELRODEX.Smartcard.IDCardManager", answer);
             Assert.Contains("Version:1.0.0.0", answer);
+        }
+
+        [Fact]
+        public void ControlRefusesToBeSafeForScripting()
+        {
+            IObjectSafety safety = new CardManager();
+            Guid iid = typeof(ISmartcardCOMObject).GUID;
+            int supported, enabled;
+            safety.GetInterfaceSafetyOptions(ref iid, out supported, out enabled);
+            Assert.Equal(0, enabled);
+            int untrusted = (int) (ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_CALLER | ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_DATA);
+            Assert.NotEqual(0L, safety.SetInterfaceSafetyOptions(ref iid, untrusted, untrusted));
+            Assert.Equal(0L, safety.SetInterfaceSafetyOptions(ref iid, untrusted, 0));
         }
 
         [Fact]

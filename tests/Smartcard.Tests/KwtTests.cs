@@ -41,7 +41,7 @@ namespace Smartcard.Tests
             {
                 KW.MIVAVEL.KuwaitIDCard.GemCard card = new KW.MIVAVEL.KuwaitIDCard.GemCard();
                 Assert.True(card.ReadCard());
-                Assert.Equal("Sample Citizen Card", card.CardClass);
+                Assert.Equal("Citizen Card", card.CardClass);
                 Assert.Equal("1122334455", card.CardSerial);
                 Assert.Equal("0102030405060708", card.ChipSerial);
             }

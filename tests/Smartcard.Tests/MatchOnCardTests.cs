@@ -53,6 +53,7 @@ namespace Smartcard.Tests
                     Assert.Equal(6, fingerId);
                     Assert.True(manager.VerifyBiometricInfo(VirtualCard.Reader0, File.ReadAllBytes(Enrolled)));
                     Assert.False(manager.VerifyBiometricInfo(VirtualCard.Reader0, File.ReadAllBytes(Other)));
+                    Assert.False(manager.VerifyBiometricInfo(VirtualCard.Reader0, new byte[] { 1, 2, 3 }));
                 }
                 finally
                 {

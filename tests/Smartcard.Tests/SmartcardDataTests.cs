@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml.Serialization;
 using GALBENO.SELRODEX.Smartcard.Data;
 using Xunit;
 
@@ -26,6 +27,19 @@ namespace Smartcard.Tests
         }
 
         [Fact]
+        public void XmlExportReadsBack()
+        {
+            var data = Sample();
+            data.MiscellaneousTextData.Add("FlatNo", null);
+            data.MiscellaneousBinaryData.Add("Flag", new byte[] { 4, 5 });
+            var back = (SmartcardData)new XmlSerializer(typeof(SmartcardData)).Deserialize(new StringReader(data.SeralizeToXMLString()));
+            Assert.Equal("12345678", back.IdNumber);
+            Assert.Equal("305", back.MiscellaneousTextData["BlockNo"]);
+            Assert.Null(back.MiscellaneousTextData["FlatNo"]);
+            Assert.Equal(new byte[] { 4, 5 }, back.MiscellaneousBinaryData["Flag"]);
+        }
+
+        [Fact]
         public void JsonExportHoldsFieldsAndBase64Photo()
         {
             string json = Sample().SeralizeToJSONString();
@@ -38,7 +52,9 @@ namespace Smartcard.Tests
         public void DataItemByKeyFindsKeyOrAnswersNotFound()
         {
             var data = Sample();
+            data.MiscellaneousTextData.Add("FlatNo", null);
             Assert.Equal("305", data.getDataItemByKey("BlockNo"));
+            Assert.Null(data.getDataItemByKey("FlatNo"));
             Assert.Equal("Data Not Found.", data.getDataItemByKey("NoSuchKey"));
         }
     }

@@ -1,3 +1,4 @@
+using System.Text;
 using GALBENO.SELRODEX.Smartcard;
 using GALBENO.SELRODEX.Smartcard.Data;
 using GALBENO.SELRODEX.Smartcard.IDCardManager;
@@ -103,9 +104,44 @@ namespace Smartcard.Tests
                 Assert.Equal("15/01/2030", data.CardexpiryDate);
                 Assert.Equal("356", data.NationalityCode);
                 Assert.Equal("305", data.getDataItemByKey("BlockNo"));
+                Assert.Equal("", data.getDataItemByKey("BloodGroup"));
                 Assert.Equal(0xFF, data.Photo[0]);
                 Assert.Equal(0x89, data.Signature[0]);
             }
+        }
+
+        [Fact]
+        public void V1CardThatRefusesItsReadsIsNotRead()
+        {
+            using (new VirtualCard("talvanor-v1-unreadable.json"))
+            {
+                Assert.False(Manager(true).ReadCard());
+                Assert.False(SCReader.GetManager().IsConnected);
+            }
+        }
+
+        [Fact]
+        public void ExtensionKnowsEveryCardGenerationAndAnswersFalseForOthers()
+        {
+            TALVANORCardManager extension = new TALVANORCardManager();
+            Assert.True(extension.IsATRSupported("3B7F96000080318065B0850300EF120FFF829000"));
+            Assert.True(extension.IsATRSupported("3B7F96000080318065B085040011120FFF829000"));
+            Assert.False(extension.IsATRSupported("3B8F8001804F0CA0000003060300030000000068"));
+            using (new VirtualCard(PcscTests.SampleCard))
+            {
+                extension.ReaderManager = SCReader.GetManager();
+                Assert.False(extension.ReadInsertedCard(VirtualCard.Reader0));
+            }
+        }
+
+        [Fact]
+        public void IssuingAuthorityLosesItsPadding()
+        {
+            var cpr2 = new GALBENO.SELRODEX.Smartcard.DataModel.CardV2Point1.CPR2();
+            byte[] file = new byte[36];
+            Encoding.UTF8.GetBytes("20300115" + "20250115" + "CPR").CopyTo(file, 0);
+            cpr2.parseBytes(file);
+            Assert.Equal("CPR", cpr2.IssuingAuthority);
         }
 
         [Fact]

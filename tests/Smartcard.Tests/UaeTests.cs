@@ -38,6 +38,7 @@ namespace Smartcard.Tests
             using (new VirtualCard("uae.json"))
             {
                 UAECardManager extension = new UAECardManager();
+                Assert.True(extension.IsATRSupported("3B7A9500008065A2014001"));
                 Assert.True(extension.ReadInsertedCard());
                 Assert.Equal("784198712345671", extension.SmartcardData.IdNumber);
                 Assert.Null(extension.SmartcardData.Photo);

@@ -199,8 +199,9 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
             if (knownATR.Equals(BIDCardV1ATR) || knownATR.StartsWith(BIDCardV1ATR)) { return CardType.BIDCardV1; }
             // The contact and contactless version 2 ATRs map to the same card type.
             if (knownATR.Equals(BIDCardV2ATR) || knownATR.Equals(BIDCardV2CLATR) || knownATR.StartsWith(BIDCardV2ATR) || knownATR.StartsWith(BIDCardV2CLATR)) { return CardType.BIDCardV2; }
-            if (knownATR.Equals(BIDCardV4ATR) || knownATR.StartsWith(BIDCardV4ATR)) { return CardType.BIDCardV4; }
+            // The version 5 ATR begins with the version 4 one, so it is tested first.
             if (knownATR.Equals(BIDCardV5ATR) || knownATR.StartsWith(BIDCardV5ATR)) { return CardType.BIDCardV5; }
+            if (knownATR.Equals(BIDCardV4ATR) || knownATR.StartsWith(BIDCardV4ATR)) { return CardType.BIDCardV4; }
             return CardType.UNKNOWN;
         }
         #endregion

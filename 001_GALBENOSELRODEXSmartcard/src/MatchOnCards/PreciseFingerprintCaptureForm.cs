@@ -64,25 +64,37 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
             if (getBioMOCTemplate(readerName,out fingerEnrolledInCard) == false) {
                 return false;
             }
-            log.Debug("Got Public header from SC");
-            log.Info("Importing Image to Precise toolkit");
-            toolkit.ImportImageFromBitmap(fingerprintImage, out verifyMoCImage);
-            log.Info("Importing Image successful. Creating verification template");
-            toolkit.CreateVerificationTemplateFromImage(verifyMoCImage, headerTemplate, out verifyMoCTemplate);
-            int result = 0;
-            log.Info("Template creation successful. Starting MOC verification");
-            log.DebugFormat("MOC Template={0}", BitConverter.ToString(verifyMoCTemplate.ValidationData));
-            // Use SELRODEX extension API to perform Match-on-Card
-            if (performMocVerificationWithSC(verifyMoCTemplate.ValidationData, ref result) == false) {
-                log.InfoFormat("MOC verification failed");
-                return false;
+            // The exclusive connection that the header read opened is released on every way out.
+            try {
+                log.Debug("Got Public header from SC");
+                log.Info("Importing Image to Precise toolkit");
+                if (toolkit.ImportImageFromBitmap(fingerprintImage, out verifyMoCImage) != BM_ReturnCode.OK) {
+                    log.Warn("Importing Image failed");
+                    return false;
+                }
+                log.Info("Importing Image successful. Creating verification template");
+                if (toolkit.CreateVerificationTemplateFromImage(verifyMoCImage, headerTemplate, out verifyMoCTemplate) != BM_ReturnCode.OK) {
+                    log.Warn("Template creation failed");
+                    return false;
+                }
+                int result = 0;
+                log.Info("Template creation successful. Starting MOC verification");
+                log.DebugFormat("MOC Template={0}", BitConverter.ToString(verifyMoCTemplate.ValidationData));
+                // Use SELRODEX extension API to perform Match-on-Card
+                if (performMocVerificationWithSC(verifyMoCTemplate.ValidationData, ref result) == false) {
+                    log.InfoFormat("MOC verification failed");
+                    return false;
+                }
+                if (result == VERIFICATION_OK) {
+                    log.InfoFormat("MOC verification sucessful, result={0}", result);
+                    return true;
+                } else {
+                    log.InfoFormat("MOC verification failed, result={0}", result);
+                    return false;
+                }
             }
-            if (result == VERIFICATION_OK) {
-                log.InfoFormat("MOC verification sucessful, result={0}", result);
-                return true;
-            } else {
-                log.InfoFormat("MOC verification failed, result={0}", result);
-                return false;
+            finally {
+                reader.Disconnect(SCardDisposition.Leave);
             }
         }
         public bool performPreciseCaptureAndVerificationMOC(string readerName) {
@@ -120,7 +132,10 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
                         return false;
                 }
                 log.DebugFormat("Creating verification template from captured image");
-                toolkit.CreateVerificationTemplateFromImage(verifyMoCImage, headerTemplate, out verifyMoCTemplate);
+                if (toolkit.CreateVerificationTemplateFromImage(verifyMoCImage, headerTemplate, out verifyMoCTemplate) != BM_ReturnCode.OK) {
+                    uxInfoLabel.Text = "SERIOUS ERROR!";
+                    return false;
+                }
                 log.Debug("Verification template creation done");
                 uxInfoLabel.Text = "Perform MoC...";
                 // The capture is done: the card is connected again for the verification commands.
@@ -170,7 +185,12 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
                 (uint)((pictureBox.Width - 1) / 4 + 1) * 4,
                 out imageForViewing,
                 out imageQuality);
+            // The previous preview is disposed once the new one is shown.
+            System.Drawing.Image previousImage = pictureBox.Image;
             pictureBox.Image = imageForViewing.ToImage();
+            if (previousImage != null) {
+                previousImage.Dispose();
+            }
             // Refresh paints now rather than waiting for the message loop, so the preview follows
             // each callback.
             pictureBox.Refresh();
@@ -293,12 +313,12 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
                     return false;
                 }
             }
-            // The remainder chunk always carries P2 0x01.
+            // The remainder chunk carries P2 0x01, or 0x00 when it is the first and only chunk.
             if (leftOver > 0) {
                 command[0] = 0xB0;
                 command[1] = 0x32;
                 command[2] = 0x00;
-                command[3] = 0x01;
+                command[3] = (byte)(segments == 0 ? 0x00 : 0x01);
                 command[4] = (byte)leftOver;
                 Array.Copy(verData, i * maxLenVer, command, 5, leftOver);
                 int ret = reader.TransmitV2(command, (uint)(leftOver + 5), out response);

@@ -187,8 +187,8 @@ namespace GALBENO.SELRODEX.Smartcard.Data
             string ret = string.Empty;
             if (this.MiscellaneousTextData.TryGetValue(key,out ret))
             {
-                // A key stored with a null value makes ToString throw here.
-                return ret.ToString();
+                // A key stored with a null value returns null.
+                return ret;
             }
 
             log.Info("Data Not Found");
@@ -240,9 +240,9 @@ namespace GALBENO.SELRODEX.Smartcard.Data
             // From xml spec valid chars: 
             // #x9 | #xA | #xD | [#x20-#xD7FF] | [#xE000-#xFFFD] | [#x10000-#x10FFFF]     
             // any Unicode character, excluding the surrogate blocks, FFFE, and FFFF. 
-            string re = "\u0002";
-            // Only U+0002 is removed; the other characters outside the ranges listed above pass
-            // through unchanged.
+            // Every character outside the ranges listed above is removed; surrogate pairs stand
+            // for the characters from #x10000.
+            string re = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
             return Regex.Replace(text, re, string.Empty);
         }
         public string ErrorDescription { get; set; }

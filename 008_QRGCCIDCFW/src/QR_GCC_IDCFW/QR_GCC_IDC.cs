@@ -89,9 +89,16 @@ namespace QR_GCC_IDCFW
 
 
                 cc.BeginTransaction();
-                SelApduCmd = new APDUCommand(CLA, INS, P1, P2, appletID, P3);
-                cc.Transmit(SelApduCmd);
-                cc.EndTransaction(DISCONNECT.Leave);
+                try
+                {
+                    SelApduCmd = new APDUCommand(CLA, INS, P1, P2, appletID, P3);
+                    cc.Transmit(SelApduCmd);
+                }
+                finally
+                {
+                    // The transaction ends however the select goes.
+                    cc.EndTransaction(DISCONNECT.Leave);
+                }
                 #endregion
                 #region Authentication
                 // 64 random uppercase letters, lowered, sent as the ASCII challenge; the expected
@@ -108,14 +115,22 @@ namespace QR_GCC_IDCFW
 
 
                 APDUCommand InitSIOApduCmd;
+                APDUResponse resp2;
                 cc.BeginTransaction();
-                /*INITIALIZE SIO*/
-                InitSIOApduCmd = new APDUCommand(CLA2, INS2, P12, P22, challenge, 0x40);
-                APDUResponse resp1 = cc.Transmit(InitSIOApduCmd);
-                // Fetches the pending response using the length the card reported in SW2.
-                APDUCommand cm1 = new APDUCommand(0x00, 0xC0, 0x00, 0x00, null, resp1.SW2);
-                APDUResponse resp2 = cc.Transmit(cm1);
-                cc.EndTransaction(DISCONNECT.Leave);
+                try
+                {
+                    /*INITIALIZE SIO*/
+                    InitSIOApduCmd = new APDUCommand(CLA2, INS2, P12, P22, challenge, 0x40);
+                    APDUResponse resp1 = cc.Transmit(InitSIOApduCmd);
+                    // Fetches the pending response using the length the card reported in SW2.
+                    APDUCommand cm1 = new APDUCommand(0x00, 0xC0, 0x00, 0x00, null, resp1.SW2);
+                    resp2 = cc.Transmit(cm1);
+                }
+                finally
+                {
+                    // The transaction ends however the authentication goes.
+                    cc.EndTransaction(DISCONNECT.Leave);
+                }
                 #endregion
 
                 // Only the status of the response fetch decides success; the returned data is not
@@ -148,7 +163,9 @@ namespace QR_GCC_IDCFW
 
             try
             {
-                cc.Disconnect(DISCONNECT.Leave);
+                // Nothing to release when no card was ever opened.
+                if (cc != null)
+                    cc.Disconnect(DISCONNECT.Leave);
             }
             catch (NullReferenceException)
             {

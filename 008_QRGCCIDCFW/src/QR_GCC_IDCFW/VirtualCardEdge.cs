@@ -95,10 +95,18 @@ namespace QR_GCC_IDCFW
 
             // The first data byte picks the buffer: 1 for tag/length, 2 for value.
             byte[] appletID = new byte[]{ buffer, 0x3C};
+            APDUResponse res;
             CardHandler.BeginTransaction();
-            APDUCommand apdu_Gen = new APDUCommand(CLA, INS, P1, P2, appletID, length);
-            APDUResponse res = CardHandler.Transmit(apdu_Gen);
-            CardHandler.EndTransaction(DISCONNECT.Leave);
+            try
+            {
+                APDUCommand apdu_Gen = new APDUCommand(CLA, INS, P1, P2, appletID, length);
+                res = CardHandler.Transmit(apdu_Gen);
+            }
+            finally
+            {
+                // The transaction ends however the read goes.
+                CardHandler.EndTransaction(DISCONNECT.Leave);
+            }
 
             return res.Data;
 
@@ -334,19 +342,23 @@ namespace QR_GCC_IDCFW
                     break;
 
             }
+            CardHandler.BeginTransaction();
             try
             {
 
-                CardHandler.BeginTransaction();
                 APDUCommand SelApduCmd = new APDUCommand(CLA, INS, P1, P2, appletID, 0x02);
                 CardHandler.Transmit(SelApduCmd);
-                CardHandler.EndTransaction(DISCONNECT.Leave);
 
             }
             catch (NullReferenceException)
             {
                 throw;
 
+            }
+            finally
+            {
+                // The transaction ends however the select goes.
+                CardHandler.EndTransaction(DISCONNECT.Leave);
             }
         }
 

@@ -98,11 +98,8 @@ namespace GALBENO.SELRODEX.Smartcard.DataModel.CardV1
         {
             get
             {
-                byte[] tmp = new byte[3];
-
-                Array.Copy(buffer, 594, tmp, 0, 3);
-
-                return UTF8Encoding.UTF8.GetString(tmp).Trim('\0');
+                // This file holds no blood group: bytes 594 to 601 are the date of birth.
+                return string.Empty;
             }
         }
 

@@ -23,9 +23,8 @@ namespace GALBENO.SELRODEX.Smartcard.DataModel.CardV2Point1
             get{
                 byte[] CardExpiryDate = new byte[8];
                 Array.Copy(buffer, 0, CardExpiryDate, 0, 8);
-                // Trim does not remove NUL padding, so a null-padded date stays eight characters
-                // long and still passes the length check.
-                return Encoding.UTF8.GetString(CardExpiryDate).Trim();
+                // NUL padding is removed, so an unwritten date is empty and fails the length check.
+                return Encoding.UTF8.GetString(CardExpiryDate).Replace("\0", "").Trim();
             }
         }
 
@@ -35,7 +34,7 @@ namespace GALBENO.SELRODEX.Smartcard.DataModel.CardV2Point1
             {
                 byte[] CardIssueDate = new byte[8];
                 Array.Copy(buffer, 8, CardIssueDate, 0, 8);
-                return Encoding.UTF8.GetString(CardIssueDate).Trim();
+                return Encoding.UTF8.GetString(CardIssueDate).Replace("\0", "").Trim();
             }
         }
 
@@ -44,7 +43,7 @@ namespace GALBENO.SELRODEX.Smartcard.DataModel.CardV2Point1
             get{
                 byte[] IssuingAuthority = new byte[20];
                 Array.Copy(buffer, 16, IssuingAuthority, 0, 20);
-                return Encoding.UTF8.GetString(IssuingAuthority).Trim();
+                return Encoding.UTF8.GetString(IssuingAuthority).Replace("\0", "").Trim();
             }
         }
     }

@@ -39,7 +39,8 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         private IExtension currentInsertedCardExtesion;
         private bool isSmartCardLibararyInitalized;
-        private ObjectSafetyOptions m_options = ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_CALLER | ObjectSafetyOptions.INTERFACESAFE_FOR_UNTRUSTED_DATA;
+        // Not safe for untrusted callers or data: a page in a browser may not script the control.
+        private ObjectSafetyOptions m_options = 0;
         private int preferedReaderID;
         private string selectedReaderName = string.Empty;
 
@@ -226,8 +227,10 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
             string readerName = "";
             if (readerId >= 0 && avaliableReaders.Count > readerId) {
                 readerName = (string) avaliableReaders[readerId];
-            } else {
+            } else if (avaliableReaders.Count > 0) {
                 readerName = (string) avaliableReaders[0];
+            } else {
+                return false;
             }
             bool result = ReadInsertedCardFromReader(readerName);
             return result;
@@ -294,8 +297,10 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                     log.InfoFormat("ATRS with Comma Separated ={0}", strATRS);
                     if (!string.IsNullOrEmpty(strATRS)) {
                         string[] atrs = strATRS.Trim().Split(',');
-                        foreach (string item in atrs) {
-                            if (!item.Equals("")) {
+                        foreach (string listedATR in atrs) {
+                            string item = listedATR.Trim();
+                            // An ATR already listed keeps the extension it was first listed for.
+                            if (!item.Equals("") && !supportedExtensionsTable.ContainsKey(item)) {
                                 supportedExtensionsTable.Add(item, extension);
                                 log.InfoFormat("ATR={0}, ExtName={1}", item,extension.ExtensionName);
                             }
@@ -600,9 +605,9 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         /// <returns></returns>
          public long SetInterfaceSafetyOptions(ref Guid iid, int dwOptionSetMask, int dwEnabledOptions)
         {
-            // The control can be safely instantiated and invoked no 
-            // matter what options are passed in. Just return S_OK.
-            return 0;
+            // Enabling an option the control does not support fails with E_FAIL; the control is not
+            // safe for untrusted callers or data.
+            return (dwOptionSetMask & dwEnabledOptions & ~(int) m_options) != 0 ? unchecked((int) 0x80004005) : 0;
         }
         #endregion
 

@@ -57,7 +57,8 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 		/// <summary>
 		///     Response ATR for Kuwait Cards
 		/// </summary>
-		private string[] supportedATRs = new[] { "3B6A00008065A20147013D72D643" };
+		private string[] supportedATRs = new[] { "3B6A00008065A20142013D72D643", "3B6A00008065A20145013D72D643",
+			"3B6A00008065A20147013D72D643", "3B6A00008065A20148013D72D643" };
 
 		public KWTCardManager() {
 		}
@@ -201,10 +202,9 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 		/// quality 75. Returns null when the process cannot start or exits nonzero.
 		/// </summary>
 		private byte[] convertJp2ToJpg(byte[] jp2ImageByteArray) {
-			// GetTempFileName creates an empty file; the suffixed names passed to the decoder are
-			// separate paths.
-			var tempInputFileName = Path.GetTempFileName() + ".j2k";
-			var tempOutFileName = Path.GetTempFileName() + ".bmp";
+			// Random names in the temporary folder; no file is created until the input is written.
+			var tempInputFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".j2k");
+			var tempOutFileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".bmp");
 
 			var parameters = string.Format(
 				"-i \"{0}\" -o \"{1}\"",
@@ -223,35 +223,38 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 			info.CreateNoWindow = false;
 			info.UseShellExecute = false;
 			info.WindowStyle = ProcessWindowStyle.Hidden;
-			var proc = Process.Start(info);
+			try {
+				using (var proc = Process.Start(info)) {
+					if (proc != null) {
+						// Blocks until the decoder exits, with no timeout.
+						proc.WaitForExit();
 
-			if (proc != null) {
-				// Blocks until the decoder exits, with no timeout.
-				proc.WaitForExit();
+						logger.InfoFormat("Converting Exit code={0}", proc.ExitCode);
 
-				logger.InfoFormat("Converting Exit code={0}", proc.ExitCode);
-
-				if (proc.ExitCode == 0) {
-					//successful Conversion
-					//read output file into image
-					using (var original = Image.FromFile(tempOutFileName)) {
-						using (var ms = new MemoryStream()) {
-							var eParams = new System.Drawing.Imaging.EncoderParameters(1);
-							eParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 75L);
-							original.Save(ms, getEncoder(System.Drawing.Imaging.ImageFormat.Jpeg), eParams);
-							// Deletion happens only after Save, because Image.FromFile keeps the
-							// bitmap file locked while the image is open. Delete errors are
-							// ignored so that the JPEG is still returned.
-							try
-							{
-								File.Delete(tempInputFileName);
-								File.Delete(tempOutFileName);
+						if (proc.ExitCode == 0) {
+							//successful Conversion
+							//read output file into image
+							using (var original = Image.FromFile(tempOutFileName)) {
+								using (var ms = new MemoryStream()) {
+									var eParams = new System.Drawing.Imaging.EncoderParameters(1);
+									eParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 75L);
+									original.Save(ms, getEncoder(System.Drawing.Imaging.ImageFormat.Jpeg), eParams);
+									return ms.ToArray();
+								}
 							}
-							catch (Exception) {
-							}
-							return ms.ToArray();
 						}
 					}
+				}
+			} finally {
+				// Deletion happens on every way out, after the image is disposed, because
+				// Image.FromFile keeps the bitmap file locked while the image is open. Delete
+				// errors are ignored so that the JPEG is still returned.
+				try
+				{
+					File.Delete(tempInputFileName);
+					File.Delete(tempOutFileName);
+				}
+				catch (Exception) {
 				}
 			}
 			return null;

@@ -111,6 +111,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
         {
             smartCardData = new SmartcardData();
             bool retVal;
+            QR_GCC_IDCFW.QR_GCC_IDC smartcart = new QR_GCC_IDCFW.QR_GCC_IDC();
             try
             {
                 if (isInfoEnabled)
@@ -119,7 +120,6 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
                 }
 
 
-                QR_GCC_IDCFW.QR_GCC_IDC smartcart = new QR_GCC_IDCFW.QR_GCC_IDC();
                 if (!smartcart.QRAuthenticateandConnect(readerName))
                 {
                     logger.Error("QRAuthenticateandConnect Failed");
@@ -188,6 +188,8 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
             catch (Exception ex)
             {
                 logger.Error("Error In Reading Qatar Card",ex);
+                // The reader connection made before the failure is released.
+                smartcart.QRDisconnect();
                 // The original exception reaches only the log; callers get just this message.
                 throw new ApplicationException("Error In Reading Inserted Qatar Card");
             }
