@@ -15,13 +15,13 @@ namespace GALBENO.SELRODEX.Smartcard.Data.Lookup
 
         private const string COUNTRIES_ISO_MAPPING_XML = "CountryISOCodes.xml";
 
-        static XmlDocument isoCourntriesXmlDoc;
+        static XmlDocument isoCountriesXmlDoc;
 
         private static XmlDocument loadXMLFromResources(string resourceName)
         {
             string location = resourceLocation + resourceName;
 
-            System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
+            Assembly asm = Assembly.GetExecutingAssembly();
             Stream stream;
 			
             // A missing resource is logged and returns null rather than throwing.
@@ -42,14 +42,14 @@ namespace GALBENO.SELRODEX.Smartcard.Data.Lookup
         {
             // A failed load leaves the field null, so every later call retries the load and logs
             // the error again.
-            if (isoCourntriesXmlDoc == null)
+            if (isoCountriesXmlDoc == null)
             {
-                isoCourntriesXmlDoc = loadXMLFromResources(COUNTRIES_ISO_MAPPING_XML);
+                isoCountriesXmlDoc = loadXMLFromResources(COUNTRIES_ISO_MAPPING_XML);
             }
-            if (isoCourntriesXmlDoc != null)
+            if (isoCountriesXmlDoc != null)
             {
                 XmlNode node;
-                XmlElement root = isoCourntriesXmlDoc.DocumentElement;
+                XmlElement root = isoCountriesXmlDoc.DocumentElement;
                 // Both values are trimmed and placed inside single quotes, so a value that itself
                 // contains a single quote breaks the XPath expression and SelectSingleNode throws.
                 node = root.SelectSingleNode("//countryCode[@CardCountry='" + cardCountry.Trim() + "'][@Code='" + countryId.Trim() + "']");
@@ -66,14 +66,14 @@ namespace GALBENO.SELRODEX.Smartcard.Data.Lookup
 
         public static string ReadCountryIacoCode(string cardCountry, string countryId)
         {
-            if (isoCourntriesXmlDoc == null)
+            if (isoCountriesXmlDoc == null)
             {
-                isoCourntriesXmlDoc = loadXMLFromResources(COUNTRIES_ISO_MAPPING_XML);
+                isoCountriesXmlDoc = loadXMLFromResources(COUNTRIES_ISO_MAPPING_XML);
             }
-            if (isoCourntriesXmlDoc != null)
+            if (isoCountriesXmlDoc != null)
             {
                 XmlNode node;
-                XmlElement root = isoCourntriesXmlDoc.DocumentElement;
+                XmlElement root = isoCountriesXmlDoc.DocumentElement;
                 node = root.SelectSingleNode("//countryCode[@CardCountry='" + cardCountry.Trim() + "'][@Code='" + countryId.Trim() + "']");
                 if (node != null)
                 {
