@@ -60,9 +60,6 @@ namespace GALBENO.SELRODEX.Smartcard
 
         public void WriteXml(System.Xml.XmlWriter writer)
         {
-            var keySerializer = new XmlSerializer(typeof(TKey));
-            var valueSerializer = new XmlSerializer(typeof(TValue));
-           
             // Only byte arrays and strings are handled below; any other value type reaches the
             // string branch as null and TrimEnd throws.
             byte[] array;

@@ -159,12 +159,12 @@ namespace GALBENO.SELRODEX.Smartcard.Data
 
         private void fixIacoNationalityCode()
         {
-            this.IacoNationalityCode = DataLookupManager.ReadCountryIacoCode(this.CardCountry, (this.NationalityCode));
+            this.IacoNationalityCode = DataLookupManager.ReadCountryIacoCode(this.CardCountry, this.NationalityCode);
         }
 
         private void fixIsoNationalityCode()
         {
-            this.IsoNationalityCode = DataLookupManager.ReadCountryIsoCode(this.CardCountry, (this.NationalityCode));
+            this.IsoNationalityCode = DataLookupManager.ReadCountryIsoCode(this.CardCountry, this.NationalityCode);
         }
 
         [ComVisible(true)]
