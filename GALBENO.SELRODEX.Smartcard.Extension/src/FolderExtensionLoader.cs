@@ -1,4 +1,3 @@
-using GALBENO.SELRODEX.Smartcard.Extension;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +42,7 @@ namespace GALBENO.SELRODEX.Smartcard.Extension
                 {
                     // A file that fails to load or has no matching type yields null and is
                     // skipped, so one bad DLL does not stop the rest.
-                    object extension = loadExtension<T>(@file);
+                    object extension = loadExtension<T>(file);
                     if (extension != null)
                     {
                         T plugin = (T)extension;
