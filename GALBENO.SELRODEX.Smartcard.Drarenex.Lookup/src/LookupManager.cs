@@ -8,22 +8,21 @@ using System.Reflection;
 namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
 {
     /// <summary>
-    /// Class that holde all lookup names
+    /// Class that holds all lookup names
     /// </summary>
     public static class LookupManager
     {
         private static readonly ILog log = SharedLogger.LogFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        private static bool isTableInitalized = false;
         private const string COUNTRIES_TABLE_XML = "CountiresNamesList.xml";
         private const string SCDISPLAY_TABLE_XML = "SCDisplayLabels.xml";
         //xmls names
         private const string GOV_TABLE_XML = "Governorate.xml";
 
-        private const string LABOUT_FORCE_TABLE_XML = "LabourForceParticipation.xml";
+        private const string LABOUR_FORCE_TABLE_XML = "LabourForceParticipation.xml";
 
         private const string resourceLocation = "GALBENO.SELRODEX.Smartcard.Drarenex.Lookup.Xmls.";
 
-        private static System.Xml.XmlDocument courntriesXmlDoc;
+        private static System.Xml.XmlDocument countriesXmlDoc;
         private static System.Xml.XmlDocument governorateXmlDoc;
 
         private static System.Xml.XmlDocument lfpXmlDoc;
@@ -99,9 +98,8 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
                     var govNameArabic = node.ParentNode.Attributes.GetNamedItem("GovernorateNameArabic");
                     // Returns [English, Arabic], with an empty string for a missing attribute, or
                     // null when there is no match.
-                    string[] returnValue = new string[] { govNameEnglish != null ? govNameEnglish.Value.Trim() : "",
+                    return new string[] { govNameEnglish != null ? govNameEnglish.Value.Trim() : "",
                         govNameArabic != null ? govNameArabic.Value.Trim() : ""};
-                    return returnValue;
                 }
             }
             return null;
@@ -111,7 +109,7 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
         {
             if (lfpXmlDoc == null)
             {
-                lfpXmlDoc = loadXMLFromResources(LABOUT_FORCE_TABLE_XML);
+                lfpXmlDoc = loadXMLFromResources(LABOUR_FORCE_TABLE_XML);
             }
             if (lfpXmlDoc != null)
             {
@@ -120,9 +118,8 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
 
                 if (node != null)
                 {
-                    string[] returnValue = new string[] { node.Attributes.GetNamedItem("LfpNameEnglish") != null ? node.Attributes.GetNamedItem("LfpNameEnglish").Value.Trim() : "",
+                    return new string[] { node.Attributes.GetNamedItem("LfpNameEnglish") != null ? node.Attributes.GetNamedItem("LfpNameEnglish").Value.Trim() : "",
                         node.Attributes.GetNamedItem("LfpNameArabic") != null ? node.Attributes.GetNamedItem("LfpNameArabic").Value.Trim() : ""};
-                    return returnValue;
                 }
             }
             return null;
@@ -130,27 +127,26 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
         //ICAO 3 codes for country
         public static object[] CountryNameAndIACOCode(string countryId)
         {
-            if (courntriesXmlDoc == null)
+            if (countriesXmlDoc == null)
             {
-                courntriesXmlDoc = loadXMLFromResources(COUNTRIES_TABLE_XML);
+                countriesXmlDoc = loadXMLFromResources(COUNTRIES_TABLE_XML);
             }
-            if (courntriesXmlDoc != null)
+            if (countriesXmlDoc != null)
             {
-                System.Xml.XmlElement newEvent = courntriesXmlDoc.DocumentElement;
+                System.Xml.XmlElement root = countriesXmlDoc.DocumentElement;
 
-                System.Xml.XmlNode node = newEvent.SelectSingleNode("//Country[@CountryID=" + ToXPathLiteral(countryId.Trim()) + "]");
+                System.Xml.XmlNode node = root.SelectSingleNode("//Country[@CountryID=" + ToXPathLiteral(countryId.Trim()) + "]");
 
                 if (node != null)
                 {
                     // Returns [English, Arabic, ICAO code, alpha-2, alpha-3, flag PNG bytes], or
                     // null when the country is not found.
                     string alpha2 = node.Attributes.GetNamedItem("Alpha2Code") != null ? node.Attributes.GetNamedItem("Alpha2Code").Value.Trim() : "";
-                    object[] returnValue = new object[] { node.Attributes.GetNamedItem("EnglishCountryName") != null ? node.Attributes.GetNamedItem("EnglishCountryName").Value.Trim() : "",
+                    return new object[] { node.Attributes.GetNamedItem("EnglishCountryName") != null ? node.Attributes.GetNamedItem("EnglishCountryName").Value.Trim() : "",
                     node.Attributes.GetNamedItem("ArabicCountryName") != null ? node.Attributes.GetNamedItem("ArabicCountryName").Value.Trim() : "" ,
                     node.Attributes.GetNamedItem("IACOCode") != null ? node.Attributes.GetNamedItem("IACOCode").Value.TrimEnd() : "",
                     alpha2, node.Attributes.GetNamedItem("Alpha3Code") != null ? node.Attributes.GetNamedItem("Alpha3Code").Value.Trim() : "",
                     flagBytes(alpha2)};
-                    return returnValue;
                 }
             }
             return null;
@@ -186,9 +182,9 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex.Lookup
             }
             if (scDisplayLabels != null)
             {
-                System.Xml.XmlElement newEvent = scDisplayLabels.DocumentElement;
+                System.Xml.XmlElement root = scDisplayLabels.DocumentElement;
 
-                System.Xml.XmlNode node = newEvent.SelectSingleNode("//Elements[@ElementID=" + ToXPathLiteral(elementId.Trim()) + "]");
+                System.Xml.XmlNode node = root.SelectSingleNode("//Elements[@ElementID=" + ToXPathLiteral(elementId.Trim()) + "]");
 
                 if (node != null)
                 {
