@@ -3,12 +3,12 @@ using System.Globalization;
 
 namespace GALBENO.SELRODEX.Smartcard.GCC.KSA
 {
-    //Convert Hijiri to Gregorain Date
+    //Convert Hijri to Gregorian Date
     public static class HijiriToGregroianConverter
     {
         private static CultureInfo arCulInfo = new CultureInfo("ar-SA");
         private static CultureInfo enCulInfo = new CultureInfo("En-GB");
-        private static HijriCalendar hiji = new HijriCalendar();
+        private static HijriCalendar hijriCalendar = new HijriCalendar();
 
         public static string ConvertHijriToGregroian(string HijriDate, string DateFormat)
         {
@@ -25,7 +25,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KSA
         {
             // The numbers are read as Hijri; DateTime stores the Gregorian equivalent, and days or
             // years outside HijriCalendar's range throw ArgumentOutOfRangeException.
-            DateTime dt = new DateTime(Year, Month, Day, hiji);
+            DateTime dt = new DateTime(Year, Month, Day, hijriCalendar);
 
             // Formats with en-GB names so month and day names come out in English, not Arabic.
             return dt.ToString(DateFormat,enCulInfo.DateTimeFormat);

@@ -90,7 +90,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KSA
        
         public bool ReadInsertedCard(String readerName)
         {
-            bool IsSmartcardRead=false;
+            bool isSmartcardRead=false;
 
             // At most ten attempts run. After the loop the count is 0 if every attempt failed.
             // Otherwise it shows the attempts left: success on the third attempt leaves 7.
@@ -101,17 +101,17 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KSA
 
                 // Each attempt replaces the shared record with a new one. After a failed attempt
                 // it holds whatever that attempt filled before the exception.
-                IsSmartcardRead = readKSACards(readerName, out smartcardData);
+                isSmartcardRead = readKSACards(readerName, out smartcardData);
 
-                logger.InfoFormat("Reading KSA Card, Retry Count={0},Result={1}", retryCount, IsSmartcardRead);
+                logger.InfoFormat("Reading KSA Card, Retry Count={0},Result={1}", retryCount, isSmartcardRead);
 
 
                 retryCount--;
 
-            } while (retryCount > 0 && IsSmartcardRead == false);
+            } while (retryCount > 0 && isSmartcardRead == false);
 
-            logger.InfoFormat("Reading done for KSA, Result={0},retry Count={1}",IsSmartcardRead,retryCount);
-            return IsSmartcardRead;
+            logger.InfoFormat("Reading done for KSA, Result={0},retry Count={1}",isSmartcardRead,retryCount);
+            return isSmartcardRead;
 
         }
 
