@@ -54,7 +54,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
             }
             int length = rawResult[8] * 256 + rawResult[9];
 
-            byte[] outputBuffer = new byte[(length - 1) + 1];
+            byte[] outputBuffer = new byte[length];
 
             int readSize = 0;
             int offset = 0;

@@ -81,11 +81,11 @@ namespace KW.MIVAVEL.KuwaitIDCard
             int fieldLength;
             try
             {
-                foreach (DataField Field in m_DataFields.Values)
+                foreach (DataField field in m_DataFields.Values)
                 {
                     // Dictionary enumeration order is used as the field layout order.
-                    fieldLength = Field.Length;
-                    if (Field.Type == FieldTypes.UTF8Arabic)
+                    fieldLength = field.Length;
+                    if (field.Type == FieldTypes.UTF8Arabic)
                     {
                         fieldLength *= 2;
                     }
@@ -93,8 +93,8 @@ namespace KW.MIVAVEL.KuwaitIDCard
                     // Array.Copy throws ArgumentException when start plus length runs past the end
                     // of EF, which is caught below.
                     byte[] binValue = GetSubRangeFromData(EF,fieldStart,fieldLength);
-                    Field.BinValue = binValue;
-                    Field.Value = TryDecodeBin(binValue,Field.Type);
+                    field.BinValue = binValue;
+                    field.Value = TryDecodeBin(binValue,field.Type);
                     fieldStart += fieldLength;
                 }
             }
@@ -114,12 +114,11 @@ namespace KW.MIVAVEL.KuwaitIDCard
         }
 
         /// <summary>
-        /// Copies length elements starting at start into a new array; length - 1 + 1 is just
-        /// length.
+        /// Copies length elements starting at start into a new array.
         /// </summary>
         protected static T[] GetSubRangeFromData<T>(T[] data, int start, int length)
         {
-            T[] result = new T[length-1 + 1];
+            T[] result = new T[length];
             Array.Copy(data, start, result, 0, length);
             return result;
         }

@@ -226,8 +226,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
             resMgr.EstablishContext(SCLib.SCardContextScope.System);
             this.reader = new SCLib.SCReader(resMgr);
 
-            var name = readerName;
-            return this.reader.Connect(name, SCLib.SCardAccessMode.Shared, SCLib.SCardProtocolIdentifiers.T0 | SCLib.SCardProtocolIdentifiers.T1);
+            return this.reader.Connect(readerName, SCLib.SCardAccessMode.Shared, SCLib.SCardProtocolIdentifiers.T0 | SCLib.SCardProtocolIdentifiers.T1);
 
 
         }
@@ -307,7 +306,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
         {
             byte[] result;
 
-            result = (m_MPCOSApplet.ReadEF("0200", "0201", ref reader));
+            result = m_MPCOSApplet.ReadEF("0200", "0201", ref reader);
             if (result == null)
             {
 
@@ -318,7 +317,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
                 return false;
             }
 
-            result = (m_MPCOSApplet.ReadEF("0200", "0202", ref reader));
+            result = m_MPCOSApplet.ReadEF("0200", "0202", ref reader);
             if (result == null)
             {
 
@@ -329,7 +328,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
 
                 return false;
             }
-            result = (m_MPCOSApplet.ReadEF("0200", "0203", ref reader));
+            result = m_MPCOSApplet.ReadEF("0200", "0203", ref reader);
             if (result == null)
             {
 
@@ -340,7 +339,7 @@ namespace KW.MIVAVEL.KuwaitIDCard
                 return false;
             }
 
-                    result = (m_MPCOSApplet.ReadEF("0200", "0204", ref reader));
+                    result = m_MPCOSApplet.ReadEF("0200", "0204", ref reader);
                     if (result == null)
                     {
 

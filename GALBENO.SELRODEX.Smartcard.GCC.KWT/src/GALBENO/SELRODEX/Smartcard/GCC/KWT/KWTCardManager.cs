@@ -120,8 +120,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 		public bool ReadInsertedCard(string readerName, bool IsIncludePersonalInfo, bool IsIncludePhoto,
 			bool IsIncludeSignature, bool IsIncludeEmplymentInfo, bool IsIncludeAddress,
 			bool IsIncludeTrafficInfo, bool IsIncludeImmigrationInfo) {
-			var result = readKWTCards(readerName, out smartcardData);
-			return result;
+			return readKWTCards(readerName, out smartcardData);
 		}
 
 		/// <summary>
@@ -153,11 +152,9 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 
 				// The four name parts are joined with single spaces, so empty parts leave doubled
 				// or trailing spaces in the result.
-				var EnglishFullName = $"{gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_1].Value} {gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_2].Value} {gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_3].Value} {gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_4].Value}";
-				smartCardData.EnglishFullName = EnglishFullName;
+				smartCardData.EnglishFullName = $"{gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_1].Value} {gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_2].Value} {gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_3].Value} {gemCard.CivilIDApp.CivilInfo[ENGLISH_NAME_4].Value}";
 
-				var ArabicFullName = $"{gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_1].Value} {gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_2].Value} {gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_3].Value} {gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_4].Value}";
-				smartCardData.ArabicFullName = ArabicFullName;
+				smartCardData.ArabicFullName = $"{gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_1].Value} {gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_2].Value} {gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_3].Value} {gemCard.CivilIDApp.CivilInfo[ARABIC_NAME_4].Value}";
 
 				smartCardData.Gender = gemCard.CivilIDApp.CivilInfo[GENDER].Value;
 
@@ -183,13 +180,12 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.KWT {
 				// returns null without throwing.
 				if (IncludePhoto) {
 					try {
-						var pictureBin = convertJp2ToJpg(gemCard.CivilIDApp.Photo["PHOTO"].BinValue);
-						smartCardData.Photo = pictureBin;
+						smartCardData.Photo = convertJp2ToJpg(gemCard.CivilIDApp.Photo["PHOTO"].BinValue);
 					} catch (Exception ex) {
 						logger.Warn("JPEG2000 to JPG conversion Exception", ex);
 					}
 				}
-				smartCardData.CardCountry = "KWT";
+				smartCardData.CardCountry = EXTENSION_NAME;
 				smartCardData.CardVersion = "V1";
 				return true;
 			}
