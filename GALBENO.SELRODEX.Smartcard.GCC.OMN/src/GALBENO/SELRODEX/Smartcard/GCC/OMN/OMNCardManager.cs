@@ -18,7 +18,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
     /// </summary>
     public sealed class OMNCardManager : IExtension, ISmartcardReaderInterface
     {
-        // log instance nessecary for log4net
+        // log instance necessary for log4net
         private static readonly ILog logger = 
             LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -36,11 +36,11 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
 
         #endregion
 
-        #region ISmartcardDataReader Members
+        #region ISmartcardReaderInterface Members
 
 
         /// <summary>
-        /// Indecate whether to include address information
+        /// Indicate whether to include address information
         /// </summary>
         public bool IncludeAddress
         {
@@ -49,7 +49,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include employment info
+        /// Indicate whether to include employment info
         /// </summary>
         public bool IncludeEmploymentInfo
         {
@@ -58,7 +58,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include health information
+        /// Indicate whether to include health information
         /// </summary>
         public bool IncludeHealth
         {
@@ -67,7 +67,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include immigration information
+        /// Indicate whether to include immigration information
         /// </summary>
         public bool IncludeImmigrationInfo
         {
@@ -76,7 +76,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include person information
+        /// Indicate whether to include person information
         /// </summary>
         public bool IncludePersonInfo
         {
@@ -85,7 +85,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include photo
+        /// Indicate whether to include photo
         /// </summary>
         public bool IncludePhoto
         {
@@ -94,7 +94,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include signature
+        /// Indicate whether to include signature
         /// </summary>
         public bool IncludeSigature
         {
@@ -103,7 +103,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Indecate whether to include traffic information
+        /// Indicate whether to include traffic information
         /// </summary>
         public bool IncludeTrafficInfo
         {
@@ -168,7 +168,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
 
 
         /// <summary>
-        /// Read the ID Card previouslly inserted in the connected reader.
+        /// Read the ID Card previously inserted in the connected reader.
         /// This function Does not work in this extension.
         /// </summary>
         /// <returns>true if successfully read card</returns>
@@ -200,7 +200,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
 
 
         /// <summary>
-        /// Read the ID Card previouslly inserted in the connected reader.
+        /// Read the ID Card previously inserted in the connected reader.
         /// </summary>
         /// <param name="readerName">the reader name which contains the Id Card</param>
         /// <returns>true if successfully read card</returns>
@@ -211,7 +211,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Read the ID Card previouslly inserted in the connected reader.
+        /// Read the ID Card previously inserted in the connected reader.
         /// </summary>
         /// <param name="readerName">the reader name which contains the Id Card</param>
         /// <param name="knownATRString">the known ATR value</param>
@@ -224,7 +224,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         }
 
         /// <summary>
-        /// Read the ID Card previouslly inserted in the connected reader.
+        /// Read the ID Card previously inserted in the connected reader.
         /// Function Does not work for this extension
         /// </summary>
         /// <param name="readerId">the reader Id</param>
@@ -256,28 +256,28 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
         /// </summary>
         private bool loadOMNAssemblyAndReadCard(string readerName, out SmartcardData smartcardData)
         {
-            Assembly openOMN = Assembly.Load(@"omsc");
+            Assembly omscAssembly = Assembly.Load("omsc");
             smartcardData = new SmartcardData();
 
-            if (openOMN == null)
+            if (omscAssembly == null)
             {
                 throw new System.ApplicationException("Unable to load OMN Assembly");
             }
             else
             {
-                Type openOMNType = openOMN.GetType(@"omsc.omscGcc");
+                Type omscType = omscAssembly.GetType("omsc.omscGcc");
                 // The library type is built through reflection with a single empty-string
                 // argument. If the type name is not found, GetType returns null and CreateInstance
                 // throws.
-                object openOMNObject = Activator.CreateInstance(openOMNType, new object[] { "" });
+                object omscObject = Activator.CreateInstance(omscType, new object[] { "" });
                 
                 // This reads the card in the named reader. It must run before any of the
                 // properties below are read.
-                openOMNType.InvokeMember(@"start", BindingFlags.InvokeMethod, null, openOMNObject, new object[] { readerName });
+                omscType.InvokeMember("start", BindingFlags.InvokeMethod, null, omscObject, new object[] { readerName });
 
                 // The property is looked up by name, and reflection lookup is case-sensitive. This
                 // reads "ErrorCode", not the separate "errorCode" member.
-                int errorCode = (int)openOMNType.GetProperty("ErrorCode").GetValue(openOMNObject, null);
+                int errorCode = (int)omscType.GetProperty("ErrorCode").GetValue(omscObject, null);
                 // Only code 3 is treated as a failed read. Any other code goes on to read the
                 // fields, so they may be empty or null.
                 if (errorCode == 3)
@@ -286,15 +286,15 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.OMN
                     return false;
                 }
 
-                string CivilNumber = (string)openOMNType.GetProperty("CivilNumber").GetValue(openOMNObject, null);
-                string CardSerialNumber = (string)openOMNType.GetProperty("CardSerialNumber").GetValue(openOMNObject, null);
-                string CardExpiryDate = (string)openOMNType.GetProperty("CardExpiryDate").GetValue(openOMNObject, null);
-                string CardIssueDate = (string)openOMNType.GetProperty("CardIssueDate").GetValue(openOMNObject, null);
-                string NameArb = (string)openOMNType.GetProperty("NameArb").GetValue(openOMNObject, null);
-                string NameEng = (string)openOMNType.GetProperty("NameEng").GetValue(openOMNObject, null);
-                string NationalityEng = (string)openOMNType.GetProperty("NationalityEng").GetValue(openOMNObject, null);
-                string GenderEng = (string)openOMNType.GetProperty("GenderEng").GetValue(openOMNObject, null);
-                string DateOfBirth = (string)openOMNType.GetProperty("DateOfBirth").GetValue(openOMNObject, null);
+                string CivilNumber = (string)omscType.GetProperty("CivilNumber").GetValue(omscObject, null);
+                string CardSerialNumber = (string)omscType.GetProperty("CardSerialNumber").GetValue(omscObject, null);
+                string CardExpiryDate = (string)omscType.GetProperty("CardExpiryDate").GetValue(omscObject, null);
+                string CardIssueDate = (string)omscType.GetProperty("CardIssueDate").GetValue(omscObject, null);
+                string NameArb = (string)omscType.GetProperty("NameArb").GetValue(omscObject, null);
+                string NameEng = (string)omscType.GetProperty("NameEng").GetValue(omscObject, null);
+                string NationalityEng = (string)omscType.GetProperty("NationalityEng").GetValue(omscObject, null);
+                string GenderEng = (string)omscType.GetProperty("GenderEng").GetValue(omscObject, null);
+                string DateOfBirth = (string)omscType.GetProperty("DateOfBirth").GetValue(omscObject, null);
 
                 smartcardData.IdNumber = CivilNumber;
                 smartcardData.CardSerialNumber = CardSerialNumber;
