@@ -82,7 +82,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
         private string[] supportedATRs = new string[] { "3B959540FFD0","3B959540FFD0001A0101"};
 
         #endregion
-        #region ISmartcadrExtension Members
+        #region ISmartcardReaderInterface Members
 
         public bool ReadInsertedCard()
         {
@@ -111,7 +111,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
         {
             smartCardData = new SmartcardData();
             bool retVal;
-            QR_GCC_IDCFW.QR_GCC_IDC smartcart = new QR_GCC_IDCFW.QR_GCC_IDC();
+            QR_GCC_IDCFW.QR_GCC_IDC smartcard = new QR_GCC_IDCFW.QR_GCC_IDC();
             try
             {
                 if (isInfoEnabled)
@@ -120,13 +120,13 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
                 }
 
 
-                if (!smartcart.QRAuthenticateandConnect(readerName))
+                if (!smartcard.QRAuthenticateandConnect(readerName))
                 {
                     logger.Error("QRAuthenticateandConnect Failed");
                     throw new ApplicationException("Error Opening Qatar Card");
                 }
 
-                BgrphData bgrphData = smartcart.QRReadBgrphData();
+                BgrphData bgrphData = smartcard.QRReadBgrphData();
                 if (isInfoEnabled)
                 {
                     logger.Info("Reading of Bgrph Data Successful");
@@ -135,7 +135,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
 
                 smartCardData.CardCountry = ExtensionName;
                 smartCardData.IdNumber = bgrphData.QID_En;
-                smartCardData.EnglishFullName = bgrphData.Name_En; ;
+                smartCardData.EnglishFullName = bgrphData.Name_En;
                 // Trim removes NUL padding at both ends of the Arabic name only.
                 smartCardData.ArabicFullName = bgrphData.Name_Ar.Trim('\0');
                 smartCardData.Gender = bgrphData.Sex;
@@ -176,9 +176,9 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
                 if (IncludePhoto)
                 {
 
-                    smartCardData.Photo = smartcart.QRReadPortrait();
+                    smartCardData.Photo = smartcard.QRReadPortrait();
                 }
-                smartcart.QRDisconnect();
+                smartcard.QRDisconnect();
                 if (isInfoEnabled)
                 {
                     logger.Info("*** Completed Reading of Qatar Id Card **");
@@ -189,7 +189,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
             {
                 logger.Error("Error In Reading Qatar Card",ex);
                 // The reader connection made before the failure is released.
-                smartcart.QRDisconnect();
+                smartcard.QRDisconnect();
                 // The original exception reaches only the log; callers get just this message.
                 throw new ApplicationException("Error In Reading Inserted Qatar Card");
             }
@@ -201,7 +201,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.QAT
         {
             get { return true; }
         }
-        #region ISmartcardExtension Members
+        #region ISmartcardReaderInterface Members
 
 
         /// <summary>

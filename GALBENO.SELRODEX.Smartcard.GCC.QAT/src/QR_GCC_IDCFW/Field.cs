@@ -201,7 +201,7 @@ namespace QR_GCC_IDCFW
         /// Read Value part of tag
         /// </summary>
         /// <param name="tag">tag to be read</param>
-        /// <returns>string based on type provided in specfictions</returns>
+        /// <returns>string based on type provided in specifications</returns>
        
         public string getValue(int tag)
         {

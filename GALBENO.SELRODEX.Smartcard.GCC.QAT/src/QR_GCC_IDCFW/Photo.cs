@@ -42,7 +42,7 @@ namespace QR_GCC_IDCFW
         /// <summary>
         /// Give photo based on card QID card specification
         /// </summary>
-        /// <param name="tag">14 ofr portrait ,15 for prrofile</param>
+        /// <param name="tag">14 for portrait ,15 for profile</param>
         /// <returns>byte array in JPEG format</returns>
         public byte[] readPhoto(int tag)
         {

@@ -241,7 +241,7 @@ namespace QR_GCC_IDCFW
             byte P2 = 0;
 
             byte buffer = 2;
-            byte[] tagPerameter;
+            byte[] tagParameter;
             byte length = readBytesLength;
 
             
@@ -250,9 +250,9 @@ namespace QR_GCC_IDCFW
 
             getMSB_LSB(Offset, out P1, out P2);
 
-            tagPerameter = new byte[] { buffer, readBytesLength };
+            tagParameter = new byte[] { buffer, readBytesLength };
             CardHandler.BeginTransaction();
-            APDUCommand apdu_Gen = new APDUCommand(CLA, INS, P1, P2, tagPerameter, length);
+            APDUCommand apdu_Gen = new APDUCommand(CLA, INS, P1, P2, tagParameter, length);
             APDUResponse resp = CardHandler.Transmit(apdu_Gen);
 
             
@@ -322,23 +322,23 @@ namespace QR_GCC_IDCFW
 
                 case "Photo":
                     appletID = new byte[2];
-                    appletID[1] = (byte)1;
+                    appletID[1] = 1;
                     break;
 
                 case "Signature":
-                    appletID = new byte[2]; ;
-                    appletID[1] = (byte)2;
+                    appletID = new byte[2];
+                    appletID[1] = 2;
                     break;
 
                 case "Iris":
-                    appletID = new byte[2]; ;
-                    appletID[1] = (byte)3;
+                    appletID = new byte[2];
+                    appletID[1] = 3;
                     break;
 
                 case "CPLC":
-                    appletID = new byte[2]; ;
-                    appletID[0] = (byte)0x9F;
-                    appletID[1] = (byte)0x7F;
+                    appletID = new byte[2];
+                    appletID[0] = 0x9F;
+                    appletID[1] = 0x7F;
                     break;
 
             }

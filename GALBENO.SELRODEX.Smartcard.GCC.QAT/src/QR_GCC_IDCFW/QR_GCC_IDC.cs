@@ -36,10 +36,9 @@ namespace QR_GCC_IDCFW
                 // failure, so no reader is tried twice.
                 while (i < sReaderList.Length && !bConnectionSuccess)
                 {
-                    string un = sReaderList[i];
                     try
                     {
-                        cc.Connect(un, SHARE.Shared, PROTOCOL.T0);
+                        cc.Connect(sReaderList[i], SHARE.Shared, PROTOCOL.T0);
                         i++;
                         bConnectionSuccess = true;
                     }
