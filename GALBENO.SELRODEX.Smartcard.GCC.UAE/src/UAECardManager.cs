@@ -141,7 +141,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
             }
         }
         /// <summary>
-        /// Name of the extesnion
+        /// Name of the extension
         /// </summary>
         public string ExtensionName
         {
@@ -152,12 +152,12 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
             }
         }
 
-        private GALBENO.SELRODEX.Smartcard.Data.SmartcardData smartcardData;
+        private SmartcardData smartcardData;
 
         /// <summary>
         /// Card data
         /// </summary>
-        public GALBENO.SELRODEX.Smartcard.Data.SmartcardData SmartcardData
+        public SmartcardData SmartcardData
         {
             get
             {
@@ -174,7 +174,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
         public bool ReadInsertedCard()
         {
             // Passing null makes the read fall back to the first discovered reader.
-            return readeUAECard(null);
+            return readUAECard(null);
         }
 
         /// <summary>
@@ -184,12 +184,12 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
         /// <returns></returns>
         public bool ReadInsertedCard(string readerName)
         {
-            return readeUAECard(readerName);
+            return readUAECard(readerName);
         }
 
         public bool ReadInsertedCard(string readerName, string knownATRString)
         {
-            return readeUAECard(readerName);
+            return readUAECard(readerName);
         }
 
         public bool ReadInsertedCard(int readerId)
@@ -221,13 +221,13 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
         /// </summary>
         /// <param name="readerName"></param>
         /// <returns></returns>
-        private bool readeUAECard(string readerName)
+        private bool readUAECard(string readerName)
         {
 
 
             // A fresh record is created before any card access, so data from an earlier read is
             // dropped even if this read then fails.
-            smartcardData = new Data.SmartcardData();
+            smartcardData = new SmartcardData();
             try
             {
                 // initiating context for resource management
@@ -314,7 +314,7 @@ namespace GALBENO.SELRODEX.Smartcard.GCC.UAE
 
 
         /// <summary>
-        /// Verifys the fingerpring provided here with fingerprint inside the card.
+        /// Verifies the fingerprint provided here with fingerprint inside the card.
         /// </summary>
         /// <param name="readerName">Card reader name</param>
         /// <param name="biometricInfo">Fingerprint to verify</param>
