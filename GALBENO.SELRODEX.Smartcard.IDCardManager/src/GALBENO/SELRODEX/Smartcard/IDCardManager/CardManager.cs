@@ -35,13 +35,13 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         private const string ConfigFileName = "GALBENO.SELRODEX.Smartcard.IDCardManager.log4net";
         private static bool isCardInserted = false;
         private static bool isCardRemoved = false;
-        private ArrayList avaliableReaders;
+        private ArrayList availableReaders;
 
-        private IExtension currentInsertedCardExtesion;
-        private bool isSmartCardLibararyInitalized;
+        private IExtension currentInsertedCardExtension;
+        private bool isSmartCardLibraryInitialized;
         // Not safe for untrusted callers or data: a page in a browser may not script the control.
         private ObjectSafetyOptions m_options = 0;
-        private int preferedReaderID;
+        private int preferredReaderID;
         private string selectedReaderName = string.Empty;
 
         private SmartcardData smartcardData;
@@ -57,7 +57,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
             supportedExtensionsList = Extension.FolderExtensionLoader.GetPlugins<IExtension>(extensionFolder, ExtensionType, true);
             log.InfoFormat("Extension Found={0}",supportedExtensionsList.Count);
             LoadATRConfig();
-            constructATRExtenstionTable();
+            constructATRExtensionTable();
         }
 
         private void LoadATRConfig()
@@ -152,8 +152,8 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         public bool GetBiometricInfo(string readerName, out int fingerId)
         {
-            if (currentInsertedCardExtesion != null) {
-                return currentInsertedCardExtesion.GetMOCBiometricInfo(readerName, out fingerId);
+            if (currentInsertedCardExtension != null) {
+                return currentInsertedCardExtension.GetMOCBiometricInfo(readerName, out fingerId);
             }
             throw new ApplicationException("Extension not selected");
         }
@@ -178,9 +178,9 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 }
                 KOBSCReaderIO.EstablishContext(SCardContextScope.System);
                 if (string.IsNullOrEmpty(SelectedReaderName)) {
-                    isSmartCardLibararyInitalized = SelectSmartCardReader();
+                    isSmartCardLibraryInitialized = SelectSmartCardReader();
                 }
-                return isSmartCardLibararyInitalized;
+                return isSmartCardLibraryInitialized;
                 } 
             catch(ApplicationException){
                 throw;
@@ -189,18 +189,18 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         public bool ReadKnownInsertedCardFromReader(string readerName, string knownATRString)
         {
-            currentInsertedCardExtesion = getSupportingExtension(knownATRString);
-            if (currentInsertedCardExtesion != null) {
-                currentInsertedCardExtesion.IncludePhoto = ToIncludePhoto;
-                currentInsertedCardExtesion.IncludeEmploymentInfo = ToIncludeEmploymentInfo;
-                currentInsertedCardExtesion.IncludeSigature = ToIncludeSignature;
-                currentInsertedCardExtesion.IncludeAddress = ToIncludeAddressInfo;
-                currentInsertedCardExtesion.IncludeImmigrationInfo = ToIncludePassportInfo;
-                currentInsertedCardExtesion.IncludePersonInfo = ToIncludePersonalInfo;
-                currentInsertedCardExtesion.ToIncludeBiometricSupportInfo = ToIncludeBiometricSupportInfo;
-                bool rv = currentInsertedCardExtesion.ReadInsertedCard(readerName, knownATRString);
+            currentInsertedCardExtension = getSupportingExtension(knownATRString);
+            if (currentInsertedCardExtension != null) {
+                currentInsertedCardExtension.IncludePhoto = ToIncludePhoto;
+                currentInsertedCardExtension.IncludeEmploymentInfo = ToIncludeEmploymentInfo;
+                currentInsertedCardExtension.IncludeSigature = ToIncludeSignature;
+                currentInsertedCardExtension.IncludeAddress = ToIncludeAddressInfo;
+                currentInsertedCardExtension.IncludeImmigrationInfo = ToIncludePassportInfo;
+                currentInsertedCardExtension.IncludePersonInfo = ToIncludePersonalInfo;
+                currentInsertedCardExtension.ToIncludeBiometricSupportInfo = ToIncludeBiometricSupportInfo;
+                bool rv = currentInsertedCardExtension.ReadInsertedCard(readerName, knownATRString);
                 if (rv) {
-                    smartcardData = currentInsertedCardExtesion.SmartcardData;
+                    smartcardData = currentInsertedCardExtension.SmartcardData;
                 }
                 return rv;
             }
@@ -221,19 +221,18 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         public bool ReadInsertedCardFromReaderId(int readerId)
         {
-            if (avaliableReaders == null) {
-                avaliableReaders = GetAvaliableReaders();
+            if (availableReaders == null) {
+                availableReaders = GetAvailableReaders();
             }
             string readerName = "";
-            if (readerId >= 0 && avaliableReaders.Count > readerId) {
-                readerName = (string) avaliableReaders[readerId];
-            } else if (avaliableReaders.Count > 0) {
-                readerName = (string) avaliableReaders[0];
+            if (readerId >= 0 && availableReaders.Count > readerId) {
+                readerName = (string) availableReaders[readerId];
+            } else if (availableReaders.Count > 0) {
+                readerName = (string) availableReaders[0];
             } else {
                 return false;
             }
-            bool result = ReadInsertedCardFromReader(readerName);
-            return result;
+            return ReadInsertedCardFromReader(readerName);
         }
 
         public void SetPreferedReader(string readerName)
@@ -265,28 +264,28 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         public bool VerifyBiometricInfo(string readerName, byte[] fingerprintImage)
         {
-            if (currentInsertedCardExtesion != null) {
-                return currentInsertedCardExtesion.VerifyBiometricInfoWithImageArray(readerName, fingerprintImage);
+            if (currentInsertedCardExtension != null) {
+                return currentInsertedCardExtension.VerifyBiometricInfoWithImageArray(readerName, fingerprintImage);
             }
             throw new ApplicationException("Extension not selected");
         }
 
         public bool VerifyBiometricInfoWithImage(string readerName, string fileName)
         {
-            if (currentInsertedCardExtesion != null) {
+            if (currentInsertedCardExtension != null) {
                 if (!File.Exists(fileName)) {
                     throw new ArgumentException("File does not exist", fileName);
                 }
                 byte[] fpImage = File.ReadAllBytes(fileName);
 
-                return currentInsertedCardExtesion.VerifyBiometricInfoWithImageArray(readerName, fpImage);
+                return currentInsertedCardExtension.VerifyBiometricInfoWithImageArray(readerName, fpImage);
             }
             throw new ApplicationException("Extension not selected");
         }
 
         #endregion
 
-        private void constructATRExtenstionTable()
+        private void constructATRExtensionTable()
         {
             log.Info("Starting Loading from the Setting File");
             foreach (IExtension extension in supportedExtensionsList) {
@@ -325,7 +324,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         private bool DetectSmartCardPresenceInDefaultReader()
         {
 
-            if (!isSmartCardLibararyInitalized) {
+            if (!isSmartCardLibraryInitialized) {
                 InitializesSCReaderLibrary();
             }
 
@@ -333,14 +332,13 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 SelectSmartCardReader();
             }
 
-            SCStateInfo state1;
-            state1 = new SCStateInfo();
-            state1.sReaderName = SelectedReaderName;
-            state1.nCurrentState = SCStates.SCARD_STATE_UNKNOWN;
-            KOBSCReaderIO.GetStatusChange(10, ref state1);
-            if ((state1.nEventState & SCStates.SCARD_STATE_PRESENT) == SCStates.SCARD_STATE_PRESENT) {
-                if (state1.vbATR != null) {
-                    DetectedATR = SCUtil.FromByteArray(state1.vbATR);
+            SCStateInfo state = new SCStateInfo();
+            state.sReaderName = SelectedReaderName;
+            state.nCurrentState = SCStates.SCARD_STATE_UNKNOWN;
+            KOBSCReaderIO.GetStatusChange(10, ref state);
+            if ((state.nEventState & SCStates.SCARD_STATE_PRESENT) == SCStates.SCARD_STATE_PRESENT) {
+                if (state.vbATR != null) {
+                    DetectedATR = SCUtil.FromByteArray(state.vbATR);
                 }
                 return true;
             }
@@ -350,7 +348,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         private bool detectSmartCardPresenceInAnyReader()
         {
             log.Debug("Trying to search for smartcard in all available readers");
-            if (!isSmartCardLibararyInitalized) {
+            if (!isSmartCardLibraryInitialized) {
                 InitializesSCReaderLibrary();
             }
 
@@ -358,9 +356,9 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 SelectSmartCardReader();
             }
 
-            ArrayList avaliableReaders = GetAvaliableReaders();
+            ArrayList availableReaders = GetAvailableReaders();
 
-            foreach (string item in avaliableReaders) {
+            foreach (string item in availableReaders) {
                 SCStateInfo cardStatInfo = new SCStateInfo();
                 cardStatInfo.sReaderName = item;
                 cardStatInfo.nCurrentState = SCStates.SCARD_STATE_UNKNOWN;
@@ -380,27 +378,27 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
             return false;
         }
 
-        private ArrayList GetAvaliableReaders()
+        private ArrayList GetAvailableReaders()
         {
             try {
-                if (avaliableReaders != null) {
-                    return avaliableReaders;
+                if (availableReaders != null) {
+                    return availableReaders;
                 }
                 KOBSCReaderIO.EstablishContext(SCardContextScope.System);
-                avaliableReaders = new ArrayList();
-                KOBSCReaderIO.ListReaders(avaliableReaders);
-                return avaliableReaders;
+                availableReaders = new ArrayList();
+                KOBSCReaderIO.ListReaders(availableReaders);
+                return availableReaders;
             } catch (ApplicationException ex) {
                 throw ex;
             }
         }
 
-        private SCStateInfo[] getAvaliableReadersStatus(ArrayList avilableReadersList)
+        private SCStateInfo[] getAvailableReadersStatus(ArrayList availableReadersList)
         {
 
             int counter = 0;
-            SCStateInfo[] stateList = new SCStateInfo[avaliableReaders.Count];
-            foreach (string str in avaliableReaders) {
+            SCStateInfo[] stateList = new SCStateInfo[availableReaders.Count];
+            foreach (string str in availableReaders) {
                 stateList[counter] = new SCStateInfo();
                 stateList[counter].sReaderName = str;
                 stateList[counter].nCurrentState = SCStates.SCARD_STATE_UNKNOWN;
@@ -441,13 +439,13 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 return supportedExtensionsTable[partialATR] as IExtension;
             }
 
-            IExtension pge = null;
+            IExtension extension = null;
             foreach (string key in supportedExtensionsTable.Keys) {
                 if (key.StartsWith(atr) || key.Contains(atr) || atr.StartsWith(key)) {
                     log.InfoFormat("Start or Contains Matching of ATR,Start with, {0} ", atr);
-                    pge = supportedExtensionsTable[key] as IExtension;
-                    log.InfoFormat("Extension Identified for this card , {0}", pge.ExtensionName);
-                    return pge;
+                    extension = supportedExtensionsTable[key] as IExtension;
+                    log.InfoFormat("Extension Identified for this card , {0}", extension.ExtensionName);
+                    return extension;
                 }
             }
 
@@ -457,13 +455,13 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 foreach (string key in supportedExtensionsTable.Keys) {
                     if (key.StartsWith(partialATR)) {
                         log.InfoFormat("Partial Matching of ATR,Start with, {0},{1}", atr, partialATR);
-                        pge = supportedExtensionsTable[key] as IExtension;
+                        extension = supportedExtensionsTable[key] as IExtension;
                         matchingCount++;
                     }
                 }
                 if (matchingCount == 1) {
-                    log.InfoFormat("Extension Identified for this card , {0}", pge.ExtensionName);
-                    return pge;
+                    log.InfoFormat("Extension Identified for this card , {0}", extension.ExtensionName);
+                    return extension;
                 }
                 if (matchingCount > 1) {
                     log.WarnFormat("More Than One Extension Identified for this card , {0} ", atr);
@@ -494,9 +492,9 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
             }
 
         }
-        private bool SelectFreeReader(SCStateInfo[] avilableReadersStatsList)
+        private bool SelectFreeReader(SCStateInfo[] availableReadersStatusList)
         {
-            foreach (SCStateInfo rs in avilableReadersStatsList) {
+            foreach (SCStateInfo rs in availableReadersStatusList) {
                 if ((rs.nEventState & SCStates.SCARD_STATE_EXCLUSIVE) == SCStates.SCARD_STATE_EXCLUSIVE) {
                     log.InfoFormat("Reader {0} is EXCLUSIVILY blocked by another application. Omitting this reader from reader group", rs.sReaderName);
                     continue;
@@ -510,15 +508,15 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         }
              /// <summary>
         /// Select reader to work on. First tries the preferred reader if one is set.
-        /// If not tries first free reader. If no reader are availble returns false.
+        /// If not tries first free reader. If no reader are available returns false.
         /// </summary>
-        /// <returns>true if reader is found, false if no readers are avaliable</returns>
+        /// <returns>true if reader is found, false if no readers are available</returns>
         private bool SelectSmartCardReader()
         {
             SelectedReaderName = string.Empty;
 
-            // Get avaliable readers
-            ArrayList readers = GetAvaliableReaders();
+            // Get available readers
+            ArrayList readers = GetAvailableReaders();
 
             if (readers == null) {
                 log.Warn("No PC/SC Compatible readers found Or Error in getting readers");
@@ -531,17 +529,17 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
             }
 
             // get reader state for all readers
-            SCStateInfo[] avilableReadersStatsList = null;
+            SCStateInfo[] availableReadersStatusList = null;
 
-            avilableReadersStatsList = getAvaliableReadersStatus(readers);
-            if (avilableReadersStatsList == null) {
+            availableReadersStatusList = getAvailableReadersStatus(readers);
+            if (availableReadersStatusList == null) {
                 log.DebugFormat("No reader is available for this application.");
                 SelectedReaderName = string.Empty;
                 return false;
             }
             // If reader not set try first free reader
-            if (preferedReaderID == 0 || preferedReaderID > readers.Count) {
-                if (SelectFreeReader(avilableReadersStatsList)) {
+            if (preferredReaderID == 0 || preferredReaderID > readers.Count) {
+                if (SelectFreeReader(availableReadersStatusList)) {
 
                     log.DebugFormat("Reader selected {0}", SelectedReaderName);
                     return true;
@@ -552,17 +550,17 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
                 
             }
 
-            SCStateInfo preferedReaderStatusInfo = avilableReadersStatsList[preferedReaderID - 1];
+            SCStateInfo preferredReaderStatusInfo = availableReadersStatusList[preferredReaderID - 1];
 
-            if ((preferedReaderStatusInfo.nEventState & SCStates.SCARD_STATE_EXCLUSIVE) == SCStates.SCARD_STATE_EXCLUSIVE) {
+            if ((preferredReaderStatusInfo.nEventState & SCStates.SCARD_STATE_EXCLUSIVE) == SCStates.SCARD_STATE_EXCLUSIVE) {
                 log.DebugFormat("Cannot select preferred reader. Its locked by another application. Auto detecting next available readers");
-                if (SelectFreeReader(avilableReadersStatsList)) {
+                if (SelectFreeReader(availableReadersStatusList)) {
                     log.DebugFormat("Reader selected {0}", SelectedReaderName);
                     return true;
                 }
             }else {
-                log.DebugFormat("Preferred reader selected from list {0}", preferedReaderStatusInfo.sReaderName);
-                SelectedReaderName = preferedReaderStatusInfo.sReaderName;
+                log.DebugFormat("Preferred reader selected from list {0}", preferredReaderStatusInfo.sReaderName);
+                SelectedReaderName = preferredReaderStatusInfo.sReaderName;
                 return true;
             }
             log.DebugFormat("No reader is available for this application.");
@@ -583,7 +581,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
 
         #region IObjectSafety Members
         /// <summary>
-        /// Get the safty Options supported by the component
+        /// Get the safety Options supported by the component
         /// </summary>
         /// <param name="iid">Guid object that contains an identifier of interface</param>
         /// <param name="pdwSupportedOptions">pointer to Get information about the safety options supported by the component</param>
@@ -597,7 +595,7 @@ namespace GALBENO.SELRODEX.Smartcard.IDCardManager {
         }
 
         /// <summary>
-        /// Set the safty Options supported by the component
+        /// Set the safety Options supported by the component
         /// </summary>
         /// <param name="iid">Guid object that contains an identifier of interface that will be used</param>
         /// <param name="dwOptionSetMask">Specifies the options to change</param>
