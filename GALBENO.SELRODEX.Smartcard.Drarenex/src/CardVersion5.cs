@@ -16,7 +16,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
         public CardVersion5() : base()
         {
-            SmartCardResponeseData = new SCResponseProcessor();
+            SmartCardResponseData = new SCResponseProcessor();
             // The reader manager is kept if the base class already supplied one.
             if (scReader == null)
             {
@@ -117,7 +117,7 @@ namespace GALBENO.SELRODEX.Smartcard
             iCPRData5.parseBytes(BinaryData);
 
 
-            getAddlPropretiesUsingReflection(iCPRData5);
+            getAddlPropertiesUsingReflection(iCPRData5);
 
             string[] gov = LookupManager.GetGovernorateName(iCPRData5.BlockNo);
 
@@ -295,7 +295,7 @@ namespace GALBENO.SELRODEX.Smartcard
             smartcardData.SponserNameArabic = iCPR6.SponsorNameArabic.Trim();
 
 
-            getAddlPropretiesUsingReflection(iCPR6);
+            getAddlPropertiesUsingReflection(iCPR6);
 
             #region "Labour Force Participation"
             // Index 0 of the lookup result is the English label and index 1 the Arabic label; a
@@ -341,7 +341,7 @@ namespace GALBENO.SELRODEX.Smartcard
             }
 
 
-            getAddlPropretiesUsingReflection(iGDNPart1);
+            getAddlPropertiesUsingReflection(iGDNPart1);
 
 
 
@@ -369,7 +369,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
             smartcardData.PassportType = iGDNPart2.PassportType;
 
-            getAddlPropretiesUsingReflection(iGDNPart2);
+            getAddlPropertiesUsingReflection(iGDNPart2);
 
 
             // The updated resident-permit layout is tried first. A NullReferenceException while
@@ -391,7 +391,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 {
                     smartcardData.ResidentPermitExpiryDate = String.Format("{0}/{1}/{2}", iGDNPart3.ResidentPermitExpiryDate.Substring(6, 2), iGDNPart3.ResidentPermitExpiryDate.Substring(4, 2), iGDNPart3.ResidentPermitExpiryDate.Substring(0, 4));
                 }
-                getAddlPropretiesUsingReflection(iGDNPart3);
+                getAddlPropertiesUsingReflection(iGDNPart3);
 
             }
             catch (NullReferenceException iEx)
@@ -408,7 +408,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 {
                     smartcardData.ResidentPermitExpiryDate = String.Format("{0}/{1}/{2}", iGDNPart3.ResidentPermitExpiryDate.Substring(6, 2), iGDNPart3.ResidentPermitExpiryDate.Substring(4, 2), iGDNPart3.ResidentPermitExpiryDate.Substring(0, 4));
                 }
-                getAddlPropretiesUsingReflection(iGDNPart3);
+                getAddlPropertiesUsingReflection(iGDNPart3);
             }
 
         }
@@ -469,7 +469,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("Birth Date={0}", smartcardData.BirthDate);
             }
 
-            getAddlPropretiesUsingReflection(iCprPart1);
+            getAddlPropertiesUsingReflection(iCprPart1);
 
         }
 
@@ -500,7 +500,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
         #endregion
 
-        #region "General Function to read smarcards"
+        #region "General Function to read smartcards"
 
         /// <summary>
         /// Reads Length bytes from the currently selected elementary file starting at Offset, in
@@ -535,17 +535,17 @@ namespace GALBENO.SELRODEX.Smartcard
                 iCmd.P1 = offsetBytes[1];
                 iCmd.P2 = offsetBytes[0];
                 iCmd.Le = Le;
-                SmartCardResponeseData.ClearData();
+                SmartCardResponseData.ClearData();
                 // Any transmit failure or unparseable response abandons the whole read and returns
                 // null, not a partial buffer; callers must be ready for null.
-                if (scReader.Transmit(iCmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData) != (int)SCardError.Success)
+                if (scReader.Transmit(iCmd.GenerateBytes(), out SmartCardResponseData.SCResponseData) != (int)SCardError.Success)
                 { return null; }
-                if (!SmartCardResponeseData.ParseResponseData())
+                if (!SmartCardResponseData.ParseResponseData())
                     return null;
                 // The Le bytes of this chunk are copied to the position relative to the starting
                 // Offset, so BinaryData always begins with the byte at Offset, even when Offset is
                 // not zero.
-                Array.Copy(SmartCardResponeseData.SCResponseData, 0, BinaryData, (_offsetTracking - Offset), Le);
+                Array.Copy(SmartCardResponseData.SCResponseData, 0, BinaryData, (_offsetTracking - Offset), Le);
                 _offsetTracking += Le;
                 // The next chunk is the remaining length capped at 0xFF; the loop ends when
                 // nothing remains. Example: Length 600 gives chunks of 255, 255 and 90 bytes at

@@ -20,7 +20,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
         public CardVersion2Point1()
         {
-            SmartCardResponeseData = new SCResponseProcessor();
+            SmartCardResponseData = new SCResponseProcessor();
             if (scReader == null)
             {
                 scReader = SCReader.GetManager();
@@ -121,7 +121,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
             byte[] addressData = readBinaryData(0, cpr5.EFSize);
             cpr5.parseBytes(addressData);
-            getAddlPropretiesUsingReflection(cpr5);
+            getAddlPropertiesUsingReflection(cpr5);
 
             // The governorate is looked up by BlockNo, not by GovernorateNo. A null result skips
             // both the extra fields and the name part of the address.
@@ -243,7 +243,7 @@ namespace GALBENO.SELRODEX.Smartcard
             smartcardData.SponserNameEnglish = cpr6.SponsorName.Trim();
             smartcardData.SponserNameArabic = cpr6.SponsorNameArabic.Trim();
 
-            getAddlPropretiesUsingReflection(cpr6);
+            getAddlPropertiesUsingReflection(cpr6);
             var lfpName = LookupManager.LFPName(cpr6.LaborForceParticipation);
             // Both names are added only when the lookup finds the participation code.
             if (lfpName != null)
@@ -282,7 +282,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 smartcardData.MiscellaneousBinaryData.Add("CountryFlagMini", (byte[])countryArr[5]);
             }
 
-            getAddlPropretiesUsingReflection(gdnpr1);
+            getAddlPropertiesUsingReflection(gdnpr1);
 
             GDNPR2 gdnpr2 = new GDNPR2();
             scReader.Transmit(SCUtil.ToByteArray(gdnpr2.SelectEFFileCommand), out Response);
@@ -303,7 +303,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("P-Exp date# ={0}", smartcardData.PassportExpiryDate);
             }
             smartcardData.PassportType = gdnpr2.PassportType;
-            getAddlPropretiesUsingReflection(gdnpr2);
+            getAddlPropertiesUsingReflection(gdnpr2);
         }
 
         private void fetchPersonalInfo()
@@ -336,9 +336,9 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("ENG Name=[{0}]", eName);
                 // TrimEnd(null) trims trailing whitespace. Empty parts are skipped, so missing
                 // middle names leave no double spaces.
-                var eNameTrimed = eName.TrimEnd(null);
-                log.DebugFormat("ENG Name trimed=[{0}]", eNameTrimed);
-                smartcardData.EnglishFullName += (string.IsNullOrEmpty(eNameTrimed)) ? "" : eNameTrimed + " ";
+                var eNameTrimmed = eName.TrimEnd(null);
+                log.DebugFormat("ENG Name trimed=[{0}]", eNameTrimmed);
+                smartcardData.EnglishFullName += (string.IsNullOrEmpty(eNameTrimmed)) ? "" : eNameTrimmed + " ";
                 log.DebugFormat("English Name=[{0}]", smartcardData.EnglishFullName);
             }
 
@@ -358,8 +358,8 @@ namespace GALBENO.SELRODEX.Smartcard
             // As with the English name, the trailing separator is trimmed after the loop.
             foreach (string eName in arbNames)
             {
-                string eNameTrimed = eName.Trim();
-                smartcardData.ArabicFullName += (string.IsNullOrEmpty(eNameTrimed)) ? "" : eNameTrimed + " ";
+                string eNameTrimmed = eName.Trim();
+                smartcardData.ArabicFullName += (string.IsNullOrEmpty(eNameTrimmed)) ? "" : eNameTrimmed + " ";
             }
             smartcardData.ArabicFullName = smartcardData.ArabicFullName.Trim();
 
@@ -373,7 +373,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("Birth Date={0}", smartcardData.BirthDate);
             }
 
-            getAddlPropretiesUsingReflection(cpr1);
+            getAddlPropertiesUsingReflection(cpr1);
         }
 
 
@@ -430,22 +430,22 @@ namespace GALBENO.SELRODEX.Smartcard
                 c.P1 = ones[1];
                 c.P2 = ones[0];
                 c.Le = lengthToRead;
-                SmartCardResponeseData.ClearData();
+                SmartCardResponseData.ClearData();
                 // A transmit failure or a status that fails parsing discards everything read so
                 // far and returns null, so callers get all of the requested bytes or none.
-                if (scReader.Transmit(c.GenerateBytes(), out SmartCardResponeseData.SCResponseData) != 0)
+                if (scReader.Transmit(c.GenerateBytes(), out SmartCardResponseData.SCResponseData) != 0)
                 {
                     return null;
                 }
 
-                if (!SmartCardResponeseData.ParseResponseData())
+                if (!SmartCardResponseData.ParseResponseData())
                 {
                     return null;
                 }
 
                 // Copies lengthToRead bytes from the start of the response. The response must hold
                 // at least that many data bytes, or Array.Copy throws.
-                Array.Copy(SmartCardResponeseData.SCResponseData, 0, data, localindex - Offset, lengthToRead);
+                Array.Copy(SmartCardResponseData.SCResponseData, 0, data, localindex - Offset, lengthToRead);
                 localindex = localindex + lengthToRead;
                 // Whatever is left is capped at 255. The loop ends when the bytes copied equal
                 // Length, so a Length of zero sends no command and returns a zeroed empty array.

@@ -22,7 +22,7 @@ namespace GALBENO.SELRODEX.Smartcard
         public CardVersion1New()
             : base()
         {
-            SmartCardResponeseData = new SCResponseProcessor();
+            SmartCardResponseData = new SCResponseProcessor();
             if (scReader == null)
             {
                 // The base constructor may already set scReader; the shared manager is used only
@@ -92,7 +92,7 @@ namespace GALBENO.SELRODEX.Smartcard
 
             byte[] CPRBinaryData = readBinaryData(0, cpr3.EFSize);
             cpr3.parseBytes(CPRBinaryData);
-            this.getAddlPropretiesUsingReflection(cpr3);
+            this.getAddlPropertiesUsingReflection(cpr3);
         }
 
         private void fetchBiometricInfo()
@@ -188,7 +188,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 smartcardData.CardexpiryDate = string.Format("{0}/{1}/{2}", cpr1.CardExpiryDate.Substring(6, 2), cpr1.CardExpiryDate.Substring(4, 2), cpr1.CardExpiryDate.Substring(0, 4));
                 log.DebugFormat("CExDae# ={0}", smartcardData.CardexpiryDate);
             }
-            this.getAddlPropretiesUsingReflection(cpr1);
+            this.getAddlPropertiesUsingReflection(cpr1);
         }
 
         private string getCardSerialNumber()
@@ -250,11 +250,11 @@ namespace GALBENO.SELRODEX.Smartcard
                 NextLength = (Length - (TempOffSet - Offset)) > 0XFF ? 0XFF : Length - (TempOffSet - Offset);
                 Cmd.SetData(new byte[] { Convert.ToByte(NextLength) });
 
-                SmartCardResponeseData.ClearData();
-                scReader.Transmit(Cmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData);
+                SmartCardResponseData.ClearData();
+                scReader.Transmit(Cmd.GenerateBytes(), out SmartCardResponseData.SCResponseData);
 
                 // A failed read command fails the whole read, so no parser gets a missing chunk.
-                if (!SmartCardResponeseData.ParseResponseData()) throw new ApplicationException(SmartCardResponeseData.ResponseMessage);
+                if (!SmartCardResponseData.ParseResponseData()) throw new ApplicationException(SmartCardResponseData.ResponseMessage);
 
                 Cmd.Clear();
 
@@ -264,12 +264,12 @@ namespace GALBENO.SELRODEX.Smartcard
                 Cmd.P2 = 0x00;
                 Cmd.Le = Convert.ToByte(NextLength);
 
-                SmartCardResponeseData.ClearData();
-                scReader.Transmit(Cmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData);
+                SmartCardResponseData.ClearData();
+                scReader.Transmit(Cmd.GenerateBytes(), out SmartCardResponseData.SCResponseData);
                 // A failed GET RESPONSE, or one shorter than NextLength, fails the read the same way.
-                if (!SmartCardResponeseData.ParseResponseData() || SmartCardResponeseData.SCResponseData.Length < NextLength) throw new ApplicationException(SmartCardResponeseData.ResponseMessage);
+                if (!SmartCardResponseData.ParseResponseData() || SmartCardResponseData.SCResponseData.Length < NextLength) throw new ApplicationException(SmartCardResponseData.ResponseMessage);
 
-                Array.Copy(SmartCardResponeseData.SCResponseData, 0, ReturnData, TempOffSet - Offset, NextLength);
+                Array.Copy(SmartCardResponseData.SCResponseData, 0, ReturnData, TempOffSet - Offset, NextLength);
                 TempOffSet += NextLength;
 
             }

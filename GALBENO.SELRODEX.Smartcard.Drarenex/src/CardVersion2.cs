@@ -32,7 +32,7 @@ namespace GALBENO.SELRODEX.Smartcard
         {
             // Every chunked read clears and refills this one processor, so reads on one instance
             // must not overlap.
-            this.SmartCardResponeseData = new SCResponseProcessor();
+            this.SmartCardResponseData = new SCResponseProcessor();
             if (scReader == null)
             {
                 this.scReader = SCReader.GetManager();
@@ -105,7 +105,7 @@ namespace GALBENO.SELRODEX.Smartcard
             scReader.Transmit(cpr5.SelectEFFileCommand.ToByteArray(), out Response);
             byte[] AddressDataBuffer = readBinaryData(0, cpr5.EFSize);
             cpr5.parseBytes(AddressDataBuffer);
-            getAddlPropretiesUsingReflection(cpr5);
+            getAddlPropertiesUsingReflection(cpr5);
             // The lookup is keyed on the block number, not the governorate number.
             string[] govNames = LookupManager.GetGovernorateName(cpr5.BlockNo);
             if (govNames != null)
@@ -194,7 +194,7 @@ namespace GALBENO.SELRODEX.Smartcard
         }
 
         /// <summary>
-        /// Fetch the Card releated Information
+        /// Fetch the Card related Information
         /// </summary>
         private void fetchCardInfo()
         {
@@ -247,7 +247,7 @@ namespace GALBENO.SELRODEX.Smartcard
             this.smartcardData.EmploymentNameArabic = cpr6.EmployerName1Arabic.Trim();
             this.smartcardData.EmploymentFlag = cpr6.EmployerFlag1.Trim();
 
-            //Ocupation releted details
+            //Occupation related details
             this.smartcardData.OccupationEnglish = cpr6.OccupationDescription1.Trim();
             this.smartcardData.OccupationArabic = cpr6.OccupationDescription1Arabic.Trim();
 
@@ -258,7 +258,7 @@ namespace GALBENO.SELRODEX.Smartcard
             this.smartcardData.SponserNameArabic = cpr6.SponsorNameArabic.Trim();
             // Keys already present in MiscellaneousTextData are skipped, so a property name shared
             // with an earlier file keeps the earlier value.
-            getAddlPropretiesUsingReflection(cpr6);
+            getAddlPropertiesUsingReflection(cpr6);
             string[] lfpName = LookupManager.LFPName(cpr6.LaborForceParticipation);
             if (lfpName != null)
             {
@@ -297,7 +297,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 smartcardData.MiscellaneousTextData.Add("Alpha3Code", nationalityData[4].ToString());
                 smartcardData.MiscellaneousBinaryData.Add("CountryFlagMini", (byte[])nationalityData[5]);
             }
-            getAddlPropretiesUsingReflection(imm1);
+            getAddlPropertiesUsingReflection(imm1);
             GDNPR2 imm2 = new GDNPR2();
             scReader.Transmit(imm2.SelectEFFileCommand.ToByteArray(), out Response);
             byte[] ImmigrationDataBuffer2 = readBinaryData(0, imm2.EFSize);
@@ -317,7 +317,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 log.DebugFormat("P-Exp date# ={0}", smartcardData.PassportExpiryDate);
             }
             smartcardData.PassportType = imm2.PassportType;
-            getAddlPropretiesUsingReflection(imm2);
+            getAddlPropertiesUsingReflection(imm2);
         }
 
 
@@ -328,15 +328,15 @@ namespace GALBENO.SELRODEX.Smartcard
         {
             CPR1 cpr1 = new CPR1();
             scReader.Transmit(cpr1.SelectEFFileCommand.ToByteArray(), out Response);
-            byte[] PersionalInformationDataBuffer = readBinaryData(0, cpr1.EFSize);
+            byte[] PersonalInformationDataBuffer = readBinaryData(0, cpr1.EFSize);
             // A failed chunk read returns null; this is the only fetch that treats that as fatal.
-            if (PersionalInformationDataBuffer == null)
+            if (PersonalInformationDataBuffer == null)
             {
                 throw new Exception("Error in reading the smartcard.Card-V2 may not be active");
             }
             // parseBytes discards a buffer whose length differs from EFSize, so a short file
             // leaves the getters with no data.
-            cpr1.parseBytes(PersionalInformationDataBuffer);
+            cpr1.parseBytes(PersonalInformationDataBuffer);
             smartcardData.IdNumber = cpr1.CPRNO;
 
             string[] namesEn = { cpr1.FirstNameEnglish, cpr1.MiddleName1English, cpr1.MiddleName2English, cpr1.MiddleName3English, cpr1.MiddleName4English, cpr1.LastNameEnglish };
@@ -375,7 +375,7 @@ namespace GALBENO.SELRODEX.Smartcard
                     dob.Substring(0, 4));
                 log.DebugFormat("Birth Date={0}", smartcardData.BirthDate);
             }
-            getAddlPropretiesUsingReflection(cpr1);
+            getAddlPropertiesUsingReflection(cpr1);
         }
 
         /// <summary>
@@ -385,17 +385,17 @@ namespace GALBENO.SELRODEX.Smartcard
         private string getCardSerialNumber()
         {
             string retstr = string.Empty;
-            byte[] ReceievedMessageBuffer;
+            byte[] ReceivedMessageBuffer;
             CardCommand cmd = new CardCommand();
             cmd.CLA = 0x80;
             cmd.INS = 0xB8;
             cmd.P1 = 0x00;
             cmd.P2 = 0x00;
             cmd.Le = 0x08;
-            scReader.Transmit(cmd.GenerateBytes(), out ReceievedMessageBuffer);
-            if (ReceievedMessageBuffer != null && ReceievedMessageBuffer.Length > 2)
+            scReader.Transmit(cmd.GenerateBytes(), out ReceivedMessageBuffer);
+            if (ReceivedMessageBuffer != null && ReceivedMessageBuffer.Length > 2)
             {
-                retstr = ReceievedMessageBuffer.FromByteArray(0, ReceievedMessageBuffer.Length - 2);
+                retstr = ReceivedMessageBuffer.FromByteArray(0, ReceivedMessageBuffer.Length - 2);
             }
             return retstr;
         }
@@ -433,22 +433,22 @@ namespace GALBENO.SELRODEX.Smartcard
                 cmd.P1 = OffsetPos[(int)BitsID.HighBits];
                 cmd.P2 = OffsetPos[(int)BitsID.LowBits];
                 cmd.Le = chunkSize;
-                SmartCardResponeseData.ClearData();
-                if (scReader.Transmit(cmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData) != (int)SCardError.Success)
+                SmartCardResponseData.ClearData();
+                if (scReader.Transmit(cmd.GenerateBytes(), out SmartCardResponseData.SCResponseData) != (int)SCardError.Success)
                 {
                     return null;
                 }
                 else
                 {
                     //process the response data.
-                    if (!SmartCardResponeseData.ParseResponseData())
+                    if (!SmartCardResponseData.ParseResponseData())
                     {
                         return null;
                     }
                 }
                 // The response is assumed to hold at least chunkSize data bytes; a shorter reply
                 // makes this copy throw.
-                Array.Copy(SmartCardResponeseData.SCResponseData, 0, OutData, threshold - Offset, chunkSize);
+                Array.Copy(SmartCardResponseData.SCResponseData, 0, OutData, threshold - Offset, chunkSize);
                 threshold = threshold + chunkSize;
                 // The next chunk is whatever remains capped at MAX_LENGTH; zero ends the loop.
                 chunkSize = Length - (threshold - Offset) > MAX_LENGTH ? MAX_LENGTH : Length - (threshold - Offset);

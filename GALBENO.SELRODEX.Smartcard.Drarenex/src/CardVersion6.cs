@@ -27,7 +27,7 @@ namespace GALBENO.SELRODEX.Smartcard
         public CardVersion6()
             : base()
         {
-            SmartCardResponeseData = new SCResponseProcessor();
+            SmartCardResponseData = new SCResponseProcessor();
             if (scReader == null)
             {
                 scReader = PCSC.SCReader.GetManager();
@@ -637,14 +637,14 @@ namespace GALBENO.SELRODEX.Smartcard
                 cmd.P2 = lowAndHighBytes[0];
                 cmd.Le = CommandLength;
 
-                SmartCardResponeseData.ClearData();
-                if (scReader.Transmit(cmd.GenerateBytes(), out SmartCardResponeseData.SCResponseData) != SCardError.Success)
+                SmartCardResponseData.ClearData();
+                if (scReader.Transmit(cmd.GenerateBytes(), out SmartCardResponseData.SCResponseData) != SCardError.Success)
                     return null;
 
-                if (!SmartCardResponeseData.ParseResponseData())
+                if (!SmartCardResponseData.ParseResponseData())
                     return null;
 
-                Array.Copy(SmartCardResponeseData.SCResponseData, 0, Data, Count - Offset, CommandLength);
+                Array.Copy(SmartCardResponseData.SCResponseData, 0, Data, Count - Offset, CommandLength);
                 Count += CommandLength;
                 // The remaining count comes from how many bytes have been copied so far, and the
                 // loop ends when that reaches zero.

@@ -17,7 +17,7 @@ namespace GALBENO.SELRODEX.Smartcard
         
         public CardVersion4():base()
         {
-            SmartCardResponeseData = new SCResponseProcessor();
+            SmartCardResponseData = new SCResponseProcessor();
             if (scReader == null)
                 scReader = SCReader.GetManager();
         }
@@ -140,9 +140,9 @@ namespace GALBENO.SELRODEX.Smartcard
             cpr5.parseBytes(subResponse);
 
             // using reflection
-            getAddlPropretiesUsingReflection(cpr5);
+            getAddlPropertiesUsingReflection(cpr5);
 
-            // fetch Govenoment Name from Lookup
+            // fetch Government Name from Lookup
            string [] govName = LookupManager.GetGovernorateName(cpr5.BlockNo);
 
             if (govName != null)
@@ -153,7 +153,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 smartcardData.MiscellaneousTextData.Add("GovernorateNameArabic", govName[1]);
             }
             
-            // Consruct  Address Field
+            // Construct  Address Field
             string address = constructAddress(cpr5, govName);
             smartcardData.AddressEnglish = address;
             // The same mixed English/Arabic string fills both address fields.
@@ -315,7 +315,7 @@ namespace GALBENO.SELRODEX.Smartcard
             smartcardData.SponserNameEnglish = cpr6.SponsorName.Trim();
             smartcardData.SponserNameArabic = cpr6.SponsorNameArabic.Trim();
          
-            getAddlPropretiesUsingReflection(cpr6);
+            getAddlPropertiesUsingReflection(cpr6);
             // fetch labor force participation name from Lookup
             string[] lfpName = LookupManager.LFPName(cpr6.LaborForceParticipation);
 
@@ -349,7 +349,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 smartcardData.MiscellaneousBinaryData.Add("CountryFlagMini",(byte [])countryInfo[5]);
                 
             }
-            getAddlPropretiesUsingReflection(gdnpr1);
+            getAddlPropertiesUsingReflection(gdnpr1);
             GDNPR2 gdnpr2 = new GDNPR2();
             scReader.Transmit(SCUtil.ToByteArray(gdnpr2.SelectEFFileCommand), out Response);
 
@@ -368,7 +368,7 @@ namespace GALBENO.SELRODEX.Smartcard
             }
             smartcardData.PassportType=gdnpr2.PassportType;
             
-            getAddlPropretiesUsingReflection(gdnpr2);
+            getAddlPropertiesUsingReflection(gdnpr2);
 
         }
 
@@ -437,7 +437,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 smartcardData.BirthDate = string.Format("{0}/{1}/{2}", bDate.Substring(6, 2), bDate.Substring(4, 2), bDate.Substring(0, 4));
                 log.DebugFormat("Birth Date={0}", smartcardData.BirthDate);
             }
-            getAddlPropretiesUsingReflection(cpr1);
+            getAddlPropertiesUsingReflection(cpr1);
         }
 
         private void fetchTrafficInfo()
@@ -488,19 +488,19 @@ namespace GALBENO.SELRODEX.Smartcard
                 cardCommand.P1 = LowAndHighBytes[1];
                 cardCommand.P2 = LowAndHighBytes[0];
                 cardCommand.Le = ReadBytes;
-                SmartCardResponeseData.ClearData();
+                SmartCardResponseData.ClearData();
 
                 // Any transmit or status failure on any chunk discards the bytes already read and
                 // returns null, so callers never get a partly filled buffer from this method.
-                if (scReader.Transmit(cardCommand.GenerateBytes(), out SmartCardResponeseData.SCResponseData) != 0)
+                if (scReader.Transmit(cardCommand.GenerateBytes(), out SmartCardResponseData.SCResponseData) != 0)
                     return null;
 
-                if (!SmartCardResponeseData.ParseResponseData())
+                if (!SmartCardResponseData.ParseResponseData())
                     return null;
 
                 // Exactly ReadBytes bytes are copied from the response, so a reply shorter than
                 // requested is not padded here.
-                Array.Copy(SmartCardResponeseData.SCResponseData,0, temp, idx - Offset,ReadBytes);
+                Array.Copy(SmartCardResponseData.SCResponseData,0, temp, idx - Offset,ReadBytes);
 
                 // The offset is absolute on the card while the copy target is relative, so the
                 // destination index is idx - Offset; e.g. Offset 4000 and idx 4255 write at 255 in

@@ -19,7 +19,7 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
     {
         private static readonly ILog log = LogFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        #region ATR Defination of all the cards
+        #region ATR Definition of all the cards
         /// <summary>
         /// Reader ATRs are matched as hex strings, either exactly or by prefix.
         /// </summary>
@@ -52,7 +52,7 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
         protected const int MAX_LENGTH = 255;
 
         //shared smartcard response Processor
-        protected SCResponseProcessor SmartCardResponeseData { get; set; }
+        protected SCResponseProcessor SmartCardResponseData { get; set; }
 
         //smartcard reader
         protected SCReader scReader;
@@ -166,9 +166,9 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
 
 
         /// <summary>
-        /// automatically travel all the propties (dynamically) and display in output with the format PropertyName - PropertyValue
+        /// automatically travel all the properties (dynamically) and display in output with the format PropertyName - PropertyValue
         /// </summary>
-        protected void getAddlPropretiesUsingReflection(object obj)
+        protected void getAddlPropertiesUsingReflection(object obj)
         {
             var properties = obj.GetType().GetProperties();
             foreach (System.Reflection.PropertyInfo prop in properties)
@@ -176,8 +176,7 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
                 // Virtual getters are excluded so the file-structure properties are not reported
                 // as card data.
                 if (prop.GetGetMethod().IsVirtual) continue;
-                Object pvalue = "";
-                pvalue = prop.GetValue(obj, new object[] { });
+                Object pvalue = prop.GetValue(obj, new object[] { });
                 if (!smartcardData.MiscellaneousTextData.ContainsKey(prop.Name))
                 {
                     // A getter returning null throws here through GetType.

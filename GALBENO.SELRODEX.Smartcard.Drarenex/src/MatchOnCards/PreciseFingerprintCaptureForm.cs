@@ -255,7 +255,7 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
             if (ret != 0) {
                 return false;
             }
-            //  9000 indicates the tansmission is OK.
+            //  9000 indicates the transmission is OK.
             if (response[response.Length - 2] != 0x90 || response[response.Length - 1] != 0x00) {
                 return false;
             }
@@ -278,7 +278,7 @@ namespace GALBENO.SELRODEX.Smartcard.MatchOnCards {
         }
         //
         // performMocVerificationWithSC (uses OAF API for Match-on-Card)
-        // perform 'CS' command in segement if verification data (from Emnroll process) is too long
+        // perform 'CS' command in segments if verification data (from Enroll process) is too long
         //
         private bool performMocVerificationWithSC(byte[] verData, ref int result) {
             // Data is sent in chunks of at most 250 bytes, followed by one closing command with no

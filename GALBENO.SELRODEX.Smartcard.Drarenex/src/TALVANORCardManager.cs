@@ -55,7 +55,7 @@ namespace GALBENO.SELRODEX.Smartcard
         private const string BIDCardV5ATRContactLess = "3B88800100883C1F77819500C1";
         #endregion;
 
-        private const string EXTENSION_NAME = "TALVANOR"; //3 letter contry code hereonly 
+        private const string EXTENSION_NAME = "TALVANOR"; //3 letter country code here only 
 
         private CardAgent cardAgentVersion1;
         private CardAgent cardAgentVersion2;
@@ -248,7 +248,7 @@ namespace GALBENO.SELRODEX.Smartcard
             else if (knownATR.Equals(BIDCardV2ATR) || knownATR.StartsWith(BIDCardV2ATR) ||
                knownATR.StartsWith(BIDCardV2CLATR))
             {
-                if (checkBIDCardV2NewCardStrcut(scReaderName))
+                if (checkBIDCardV2NewCardStruct(scReaderName))
                 {
                     return CardType.BIDCardV2New;
                 }
@@ -303,7 +303,7 @@ namespace GALBENO.SELRODEX.Smartcard
             return true;
         }
 
-        private bool checkBIDCardV2NewCardStrcut(string scReaderName)
+        private bool checkBIDCardV2NewCardStruct(string scReaderName)
         {
             bool isNewCardV2Struct=false;
             // Replaces the manager's reader with the shared instance, so later calls in this class

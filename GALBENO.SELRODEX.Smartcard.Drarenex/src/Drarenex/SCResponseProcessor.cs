@@ -52,7 +52,7 @@ namespace GALBENO.SELRODEX.Smartcard.Drarenex
             ResponseMessage = String.Format("Response Message : SW1 & SW2 ={0}", StatusDescription);
             // Accepts 0x90 (success), 0x61 (more data available) and 0x6C (wrong length); every
             // other SW1 is a failure.
-            LastOpsStatus = (SW1 == 0x90 || SW1 == 0x61 || SW1 == 0x6C) ? true : false;
+            LastOpsStatus = SW1 == 0x90 || SW1 == 0x61 || SW1 == 0x6C;
             return LastOpsStatus;
         }
 
