@@ -232,7 +232,7 @@ namespace GALBENO.SELRODEX.Smartcard
             CardCommand Cmd = new CardCommand();
 
             byte[] AddressIndicator;
-            int NextLength = 0XFF;
+            int NextLength = MAX_LENGTH;
             ReturnData = new byte[Length];
             int TempOffSet = Offset;
             do
@@ -247,7 +247,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 Cmd.P2 = AddressIndicator[0];
                 Cmd.Le = 0;
                 // The requested length in the data field is the bytes still remaining, at most 255.
-                NextLength = (Length - (TempOffSet - Offset)) > 0XFF ? 0XFF : Length - (TempOffSet - Offset);
+                NextLength = (Length - (TempOffSet - Offset)) > MAX_LENGTH ? MAX_LENGTH : Length - (TempOffSet - Offset);
                 Cmd.SetData(new byte[] { Convert.ToByte(NextLength) });
 
                 SmartCardResponseData.ClearData();

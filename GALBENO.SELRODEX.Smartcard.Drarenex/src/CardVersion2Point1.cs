@@ -404,16 +404,16 @@ namespace GALBENO.SELRODEX.Smartcard
             byte[] data;
             CardCommand c = new CardCommand();
 
-            int lengthToRead = 255;
+            int lengthToRead = MAX_LENGTH;
             data = new byte[Length];
             var localindex = Offset;
-            if (Length <= 255)
+            if (Length <= MAX_LENGTH)
             {
                 lengthToRead = Length;
             }
             else
             {
-                lengthToRead = 255;
+                lengthToRead = MAX_LENGTH;
             }
 
             // Reads the range in chunks of at most 255 bytes, because a short Le field carries one
@@ -449,7 +449,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 localindex = localindex + lengthToRead;
                 // Whatever is left is capped at 255. The loop ends when the bytes copied equal
                 // Length, so a Length of zero sends no command and returns a zeroed empty array.
-                lengthToRead = (Length - (localindex - Offset)) > 255 ? 255 : Length - (localindex - Offset);
+                lengthToRead = (Length - (localindex - Offset)) > MAX_LENGTH ? MAX_LENGTH : Length - (localindex - Offset);
             }
 
             return data;

@@ -464,7 +464,7 @@ namespace GALBENO.SELRODEX.Smartcard
             byte[] temp;
             CardCommand cardCommand = new CardCommand();
             byte[] LowAndHighBytes;
-            int ReadBytes = 255;
+            int ReadBytes = MAX_LENGTH;
             
             temp = new byte[Length];
 
@@ -472,8 +472,8 @@ namespace GALBENO.SELRODEX.Smartcard
 
             // A Length of 0 leaves ReadBytes at 0, so no command is sent and an empty array is
             // returned.
-            if (Length > 255)
-                ReadBytes = 255;
+            if (Length > MAX_LENGTH)
+                ReadBytes = MAX_LENGTH;
             else
                 ReadBytes = Length;
 
@@ -509,7 +509,7 @@ namespace GALBENO.SELRODEX.Smartcard
                
                 // Each chunk is at most 255 bytes, the most a short Le can ask for. For Length 600
                 // the reads are 255, 255 and 90, and the loop ends when the remainder reaches 0.
-                ReadBytes = ((Length - (idx - Offset) > 255) ? 255 : (Length - (idx - Offset)));
+                ReadBytes = ((Length - (idx - Offset) > MAX_LENGTH) ? MAX_LENGTH : (Length - (idx - Offset)));
             }
             return temp;
         }

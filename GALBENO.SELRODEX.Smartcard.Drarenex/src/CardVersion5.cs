@@ -512,15 +512,15 @@ namespace GALBENO.SELRODEX.Smartcard
             byte[] BinaryData;
             CardCommand iCmd = new CardCommand();
             byte[] offsetBytes;
-            int Le = 0xFF;
+            int Le = MAX_LENGTH;
             BinaryData = new byte[Length];
 
             int _offsetTracking = Offset;
 
             // A single READ BINARY returns at most 0xFF bytes here, so longer reads are split into
             // chunks. A Length of zero or less skips the loop and returns an empty array.
-            if (Length > 0xFF)
-                Le = 0xFF;
+            if (Length > MAX_LENGTH)
+                Le = MAX_LENGTH;
             else
                 Le = Length;
 
@@ -550,7 +550,7 @@ namespace GALBENO.SELRODEX.Smartcard
                 // The next chunk is the remaining length capped at 0xFF; the loop ends when
                 // nothing remains. Example: Length 600 gives chunks of 255, 255 and 90 bytes at
                 // relative offsets 0, 255 and 510.
-                Le = (Length - (_offsetTracking - Offset)) > 0xFF ? 0xFF : (Length - (_offsetTracking - Offset));
+                Le = (Length - (_offsetTracking - Offset)) > MAX_LENGTH ? MAX_LENGTH : (Length - (_offsetTracking - Offset));
             }
             return BinaryData;
 

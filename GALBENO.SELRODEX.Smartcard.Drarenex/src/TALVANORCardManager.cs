@@ -34,11 +34,11 @@ namespace GALBENO.SELRODEX.Smartcard
         private static readonly ILog log = LogFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         //drarenex card ATR 
-        private static string[] supportedATRs = new string[]{ "3B670000A81041",
-        "3B670000A81041001F9","3B7A9600008065A2010101","3B888001E1F35E1177","3B7A9600008065A20101013D72D643","3B88800100883C1F77819500C1",
+        private static string[] supportedATRs = new string[]{ BIDCardV1ATR_1,
+        BIDCardV1ATR_2,BIDCardV2ATR,BIDCardV2CLATR,BIDCardV2ATR_2,BIDCardV5ATRContactLess,
         BIDCardV4ATR, BIDCardV4ATR_2, BIDCardV5ATR};
 
-        #region Enums
+        #region Constants
         public const string SELECT_SELRODEX_APPLET = "00A404000DD4990000010101000100000001";
         public const string SELECT_MF = "00a40004023f00";
         public const string SELECT_EF_DIR = "00A40204022F00";
