@@ -10,7 +10,7 @@ namespace QR_GCC_IDCFW
     /// </summary>
     public class QR_GCC_IDC
     {
-        private CardNative cc;
+        private CardNative card;
         /// <summary>
         /// With no reader name, tries each listed reader in turn and keeps the first that connects;
         /// a failure on the last reader is rethrown.
@@ -20,17 +20,17 @@ namespace QR_GCC_IDCFW
             bool bReturn = true;
             int i = 0;
             bool bConnectionSuccess = false;
-            cc = new CardNative();
+            card = new CardNative();
             if (!string.IsNullOrEmpty(readerName))
             {
                 // A named reader is connected directly, and any failure there propagates uncaught.
-                cc.Connect(readerName, SHARE.Shared, PROTOCOL.T0);
+                card.Connect(readerName, SHARE.Shared, PROTOCOL.T0);
                 bConnectionSuccess = true;
             }
             else
             {
 
-                String[] sReaderList = cc.ListReaders();
+                String[] sReaderList = card.ListReaders();
 
                 // Stops at the first successful connect; i is advanced on both success and
                 // failure, so no reader is tried twice.
@@ -38,7 +38,7 @@ namespace QR_GCC_IDCFW
                 {
                     try
                     {
-                        cc.Connect(sReaderList[i], SHARE.Shared, PROTOCOL.T0);
+                        card.Connect(sReaderList[i], SHARE.Shared, PROTOCOL.T0);
                         i++;
                         bConnectionSuccess = true;
                     }
@@ -87,16 +87,16 @@ namespace QR_GCC_IDCFW
 
 
 
-                cc.BeginTransaction();
+                card.BeginTransaction();
                 try
                 {
                     SelApduCmd = new APDUCommand(CLA, INS, P1, P2, appletID, P3);
-                    cc.Transmit(SelApduCmd);
+                    card.Transmit(SelApduCmd);
                 }
                 finally
                 {
                     // The transaction ends however the select goes.
-                    cc.EndTransaction(DISCONNECT.Leave);
+                    card.EndTransaction(DISCONNECT.Leave);
                 }
                 #endregion
                 #region Authentication
@@ -115,20 +115,20 @@ namespace QR_GCC_IDCFW
 
                 APDUCommand InitSIOApduCmd;
                 APDUResponse resp2;
-                cc.BeginTransaction();
+                card.BeginTransaction();
                 try
                 {
                     /*INITIALIZE SIO*/
                     InitSIOApduCmd = new APDUCommand(CLA2, INS2, P12, P22, challenge, 0x40);
-                    APDUResponse resp1 = cc.Transmit(InitSIOApduCmd);
+                    APDUResponse resp1 = card.Transmit(InitSIOApduCmd);
                     // Fetches the pending response using the length the card reported in SW2.
                     APDUCommand cm1 = new APDUCommand(0x00, 0xC0, 0x00, 0x00, null, resp1.SW2);
-                    resp2 = cc.Transmit(cm1);
+                    resp2 = card.Transmit(cm1);
                 }
                 finally
                 {
                     // The transaction ends however the authentication goes.
-                    cc.EndTransaction(DISCONNECT.Leave);
+                    card.EndTransaction(DISCONNECT.Leave);
                 }
                 #endregion
 
@@ -163,8 +163,8 @@ namespace QR_GCC_IDCFW
             try
             {
                 // Nothing to release when no card was ever opened.
-                if (cc != null)
-                    cc.Disconnect(DISCONNECT.Leave);
+                if (card != null)
+                    card.Disconnect(DISCONNECT.Leave);
             }
             catch (NullReferenceException)
             {
@@ -190,7 +190,7 @@ namespace QR_GCC_IDCFW
 
             try
             {
-                tbiField = new Field(cc);
+                tbiField = new Field(card);
                 returnBgrphData = new BgrphData(
                        tbiField.getValue(0x2),
                        tbiField.getValue(0xd),
@@ -231,7 +231,7 @@ namespace QR_GCC_IDCFW
             Photo tbiPhoto = null;
             try
             {
-                tbiPhoto = new Photo(cc, "Photo");
+                tbiPhoto = new Photo(card, "Photo");
 
             }
             catch (NullReferenceException)
